@@ -2,7 +2,7 @@ using TordaZa.Model.Common;
 using TordaZa.Model.Parameters;
 using TordaZa.Model.WebResult;
 using TordaZa.Utils;
-using TordaZa.Utils.WebAPIHelper;
+using static TordaZa.Utils.WebAPIHelper;
 using TordaZa.View.WinView;
 using TordaZa.ViewModel;
 using System;

@@ -18,12 +18,12 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows;
 
-namespace TordaZa.Utils.WebAPIHelper
+namespace TordaZa.Utils
 {
     /// <summary>
     /// WebAPI帮助类
     /// </summary>
-    public class WebAPIHelper
+    public partial class WebAPIHelper
     {
         /// <summary>
         /// 发送

@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace TordaZa.Utils.WebAPIHelper
+namespace TordaZa.Utils
 {
     public class MessageBasic
     {

@@ -1,8 +1,5 @@
 using TordaZa.Model.Common;
 using TordaZa.Model.WebResult;
-using TordaZa.Request;
-using TordaZa.Request.CmdRequest;
-using TordaZa.Style.ExtensionFun;
 using TordaZa.Utils;
 using TordaZa.Utils.SQLite;
 using TordaZa.ViewModel;

@@ -1,5 +1,3 @@
-using TordaZa.Request.ApiRequest;
-using TordaZa.Style.ExtensionFun;
 using TordaZa.Utils;
 using TordaZa.ViewModel;
 using System;

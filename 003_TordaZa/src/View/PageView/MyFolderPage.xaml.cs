@@ -2,7 +2,6 @@ using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using Prism.Commands;
 using TordaZa.Model.Common;
-using TordaZa.Model.Domain;
 using TordaZa.Model.Parameters;
 using TordaZa.Model.WebResult;
 using TordaZa.Style.ControlEx;

@@ -4,7 +4,7 @@ using TordaZa.Model.WebResult;
 using TordaZa.Style.ControlEx;
 using TordaZa.Utils;
 using TordaZa.Utils.SQLite;
-using TordaZa.Utils.WebAPIHelper;
+using static TordaZa.Utils.WebAPIHelper;
 using TordaZa.View.WinView;
 using TordaZa.ViewModel;
 using System;

@@ -1,13 +1,10 @@
 using MaterialDesignThemes.Wpf;
-using Prism.Events;
 using TordaZa.Model.Common;
 using TordaZa.Model.Parameters;
 using TordaZa.Model.WebResult;
 using TordaZa.Style.ControlEx;
 using TordaZa.Utils;
-using TordaZa.Utils.API;
 using TordaZa.Utils.SQLite;
-using TordaZa.Utils.Websocket;
 using TordaZa.View.WinView;
 using TordaZa.ViewModel;
 using System;

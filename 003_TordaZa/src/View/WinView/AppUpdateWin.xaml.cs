@@ -4,7 +4,6 @@ using TordaZa.Style.ControlEx;
 using TordaZa.Utils;
 using TordaZa.ViewModel;
 using Prism.Mvvm;
-using Prism.Ioc;
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using TordaZa.Utils;
-using TordaZa.View.Template;
 using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;

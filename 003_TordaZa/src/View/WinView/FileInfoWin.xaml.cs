@@ -1,7 +1,5 @@
 using TordaZa.Model.Parameters;
-using TordaZa.Model.User;
 using TordaZa.Model.WebResult;
-using TordaZa.Style.DialogHelper;
 using TordaZa.Utils;
 using TordaZa.ViewModel;
 using System;

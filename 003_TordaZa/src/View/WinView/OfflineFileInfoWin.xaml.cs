@@ -1,4 +1,3 @@
-using TordaZa.Model.Output;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

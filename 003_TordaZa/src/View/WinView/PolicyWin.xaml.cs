@@ -1,7 +1,7 @@
 using MaterialDesignThemes.Wpf;
 using TordaZa.Utils;
 using TordaZa.Utils.SQLite;
-using TordaZa.Utils.WebAPIHelper;
+using static TordaZa.Utils.WebAPIHelper;
 using TordaZa.ViewModel;
 using System;
 using System.Windows;

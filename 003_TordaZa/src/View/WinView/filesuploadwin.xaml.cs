@@ -1,5 +1,4 @@
 using MaterialDesignThemes.Wpf;
-using TordaZa.BLL.WebApi;
 using TordaZa.Model.Parameters;
 using TordaZa.Model.WebResult;
 using TordaZa.Style.ControlEx;
