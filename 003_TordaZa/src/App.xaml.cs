@@ -68,7 +68,7 @@ namespace TordaZa
             {
                 // The default login type is used when no command-line argument is given. Otherwise
                 // the first argument replaces it.
-                string args = ((int)XLoginTypeEnum.Default).ToString() ?? "";
+                string args = ((int)LoginTypeEnum.None).ToString() ?? "";
                 if (e != null && e.Args != null && e.Args.Length > 0 && e.Args[0] != null)
                 {
                     args = e.Args[0];
@@ -95,7 +95,7 @@ namespace TordaZa
                 // Only the part before the first '|' is compared, and an argument without '|' is
                 // compared whole. When it matches AppUpgradeSetting, the version check is skipped
                 // entirely.
-                if (((int)XLoginTypeEnum.AppUpgradeSetting).ToString() != args.Split('|')[0])
+                if (((int)LoginTypeEnum.AppUpgradeSetting).ToString() != args.Split('|')[0])
                 {
                     CheckAppVersion(args);
                 }
@@ -135,7 +135,7 @@ namespace TordaZa
                     {
                         // Here the whole argument is compared, so any '|' suffix sends it to the
                         // prompt branch. Only an exact AppUpgrade argument updates without asking.
-                        if (((int)XLoginTypeEnum.AppUpgrade).ToString() != loginType)
+                        if (((int)LoginTypeEnum.MandatoryUpdate).ToString() != loginType)
                         {
                             try
                             {

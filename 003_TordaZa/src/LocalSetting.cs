@@ -1002,12 +1002,12 @@ namespace TordaZa
                                         && !string.IsNullOrEmpty(fromUserNum)
                                         || 1.ToString().Equals(fileListContent.lock_status)
                                         || 1 == fileListContent.dw_lock
-                                        ? (int)AccessEnum.readonlys
+                                        ? (int)AccessEnum.ReadOnly
                                         : fileListContent.access;
 
                             CacheFileListDic[cacheFileName].Access = access;
 
-                            if ((int)AccessEnum.readonlys == CacheFileListDic[cacheFileName].Access)
+                            if ((int)AccessEnum.ReadOnly == CacheFileListDic[cacheFileName].Access)
                             {
                                 //设置为只读
                                 if (File.GetAttributes(cacheFile).ToString().IndexOf("ReadOnly") == -1)
@@ -1066,7 +1066,7 @@ namespace TordaZa
 
                 // Reached only when the cache is missing or stale. Free space is checked before a
                 // new download.
-                if (!LocalSetting.ISCacheDiskSpaceSufficient(fileListContent.size))
+                if (!LocalSetting.ISCacheDiskSpaceSufficient((long)fileListContent.size))
                 {
                     MainWind.Dispatcher.Invoke(() =>
                     {
@@ -1156,7 +1156,7 @@ namespace TordaZa
                     FileName = newFileName,
                     FileName_Show = fileListContent.name,
                     Extension = fileListContent.extension,
-                    TotalBytes = fileListContent.size,
+                    TotalBytes = (long)fileListContent.size,
                     PictureThumbnail = fileListContent.picture_thumbnail,
                     IsDownloading = false,
                     DownloadTag = DownloadEnum.Waiting,
@@ -1207,7 +1207,7 @@ namespace TordaZa
                                         && !string.IsNullOrEmpty(fromUserNum)
                                         || 1.ToString().Equals(fileListContent.lock_status)
                                         || 1 == fileListContent.dw_lock
-                                        ? (int)AccessEnum.readonlys
+                                        ? (int)AccessEnum.ReadOnly
                                         : fileListContent.access,
 
                             Downloaded_Path = downloadItem.FileDownloadPath,
@@ -1220,7 +1220,7 @@ namespace TordaZa
                             Target = target
                         };
 
-                        if ((int)AccessEnum.readonlys == CacheFileListDic[objectNumKey].Access)
+                        if ((int)AccessEnum.ReadOnly == CacheFileListDic[objectNumKey].Access)
                         {
                             CommonUtils.SetFileReadOnly(fileName);
                         }
@@ -1308,7 +1308,7 @@ namespace TordaZa
             }
         }
 
-        public static bool DownloadFile(FileListContent fileListContent, string fileNameShow, FilePath filePath, string target, string fileDownloadPath, string operationOrigin, string fromUserNum, OfflineFileInfoModel offlineFileInfo = null)
+        public static bool DownloadFile(FileListContent fileListContent, string fileNameShow, FilePath filePath, string target, string fileDownloadPath, string operationOrigin = "", string fromUserNum = "", OfflineFileInfoModel offlineFileInfo = null)
         {
             try
             {
@@ -1372,7 +1372,7 @@ namespace TordaZa
                     FileName = fileNameShow,
                     FileName_Show = fileNameShow,
                     Extension = fileListContent.extension,
-                    TotalBytes = fileListContent.size,
+                    TotalBytes = (long)fileListContent.size,
                     PictureThumbnail = fileListContent.picture_thumbnail,
                     IsDownloading = false,
                     DownloadTag = DownloadEnum.Waiting,
@@ -1589,7 +1589,7 @@ namespace TordaZa
                             AutoResetEventUpload.WaitOne();
                             continue; 
                         }
-                        if (uploadItem.UploadTag == (int)UploadEnum.Uploaded || uploadItem.UploadTag == (int)UploadEnum.Skipped || uploadItem.UploadTag == (int)UploadEnum.Failed)
+                        if (uploadItem.UploadTag == (int)UploadEnum.Uploaded || uploadItem.UploadTag == (int)UploadEnum.Cancelled || uploadItem.UploadTag == (int)UploadEnum.Failed)
                         {
                             UploadOrderedDict.RemoveAt(0);
                             continue;

@@ -507,7 +507,7 @@ namespace TordaZa.Utils
         /// <param name="path"></param>
         /// <param name="recursive">true:同时删除子文件夹和文件</param>
         /// <returns></returns>
-        public static bool DeleteDirectory(string path, bool recursive)
+        public static bool DeleteDirectory(string path, bool recursive = true)
         {
             try
             {

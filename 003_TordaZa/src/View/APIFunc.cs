@@ -184,7 +184,7 @@ namespace TordaZa.View
                 {
                     // Proxy_Mode holds the enum's integer value as text, so it is compared with
                     // the number rendered as a string, not with the member name.
-                    if (((int)ProxySelectEnum.ProxySet).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
+                    if (((int)ProxyModeEnum.Manual).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
                     {
                         if (!string.IsNullOrEmpty(LocalSetting.ProxyInfo.Proxy_Ip))
                         {
@@ -204,7 +204,7 @@ namespace TordaZa.View
                             // Proxy_Auth also holds the enum's integer as text. Any value other
                             // than NoAuth attaches a cache, which stays empty for a type
                             // GetProxyAuthCache does not know.
-                            if (((int)ProxyAuthSelectEnum.NoAuth).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
+                            if (((int)ProxyAuthEnum.None).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
                             {
                                 // Credentials are keyed on the proxy's own Uri so the cache
                                 // answers the challenge that proxy sends.
@@ -212,7 +212,7 @@ namespace TordaZa.View
                             }
                         }
                     }
-                    else if (((int)ProxySelectEnum.AutoDetection).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
+                    else if (((int)ProxyModeEnum.SystemWeb).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
                     {
                         webProxy = WebRequest.GetSystemWebProxy();
                         // new Uri throws on an empty or malformed ProxyHttpUrl; the catch then
@@ -222,7 +222,7 @@ namespace TordaZa.View
                         // ProxyHttpUrl, and credentials are registered under that address; when
                         // the URL bypasses the proxy, the URL itself comes back.
                         Uri proxyAddress = webProxy.GetProxy(proxyUri);
-                        if (((int)ProxyAuthSelectEnum.NoAuth).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
+                        if (((int)ProxyAuthEnum.None).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
                         {
                             webProxy.Credentials = GetProxyAuthCache(LocalSetting.ProxyInfo, proxyAddress);
                         }
@@ -261,15 +261,15 @@ namespace TordaZa.View
                 // One NetworkCredential is registered under a single scheme; the scheme names are
                 // the ones CredentialCache matches against the proxy's challenge.
                 NetworkCredential crendential = new NetworkCredential(proxyInfo.Proxy_UserId, proxyInfo.Proxy_Psd);
-                if (((int)ProxyAuthSelectEnum.BasicAuth).ToString() == proxyInfo.Proxy_Auth)
+                if (((int)ProxyAuthEnum.Basic).ToString() == proxyInfo.Proxy_Auth)
                 {
                     proxyCredentialCache.Add(proxyUri, "Basic", crendential);
                 }
-                else if (((int)ProxyAuthSelectEnum.DigestAuth).ToString() == proxyInfo.Proxy_Auth)
+                else if (((int)ProxyAuthEnum.Digest).ToString() == proxyInfo.Proxy_Auth)
                 {
                     proxyCredentialCache.Add(proxyUri, "Digest", crendential);
                 }
-                else if (((int)ProxyAuthSelectEnum.NTLM).ToString() == proxyInfo.Proxy_Auth)
+                else if (((int)ProxyAuthEnum.NTLM).ToString() == proxyInfo.Proxy_Auth)
                 {
                     proxyCredentialCache.Add(proxyUri, "NTLM", crendential);
                 }
@@ -1521,7 +1521,7 @@ namespace TordaZa.View
             int code2 = (int)ResultCodeEnum.errornotfind;
             bool isOk = false;
 
-            if (resultAccess.access_status.code == code)  // 42204
+            if (resultAccess.access_status.code == code)
             {
                 // The dialogs are modal, so this must run on the UI thread and blocks until the
                 // window closes.
@@ -1534,7 +1534,7 @@ namespace TordaZa.View
                     isOk = true;
                 }
             }
-            else if (resultAccess.access_status.code == code2) // 42210
+            else if (resultAccess.access_status.code == code2)
             {
                 FileRestoreFolderListWin fileRestoreFolderListWin = new FileRestoreFolderListWin(content);
                 fileRestoreFolderListWin.ShowDialog();

@@ -60,7 +60,12 @@ namespace TordaZa.ViewModel {
         WaitingForCover,
         UploadingCover,
         Cancelled,
-        PreWaiting
+        PreWaiting,
+        /// <summary>
+        /// UploadItemModel.UploadTag 5: the upload is being canceled (UploadTag's own numbering,
+        /// which names 5 cancel).
+        /// </summary>
+        Canceling = 5
     }
 
     /// <summary>
@@ -70,7 +75,19 @@ namespace TordaZa.ViewModel {
         None,
         AutoLogin,
         MandatoryUpdate,
-        Maintenance
+        Maintenance,
+        /// <summary>
+        /// Started after an upgrade has been set up: the version check is skipped.
+        /// </summary>
+        AppUpgradeSetting
+    }
+
+    /// <summary>
+    /// Why the terms window opens: at login (OK records acceptance) or from the menu.
+    /// </summary>
+    public enum LoginEnum {
+        Login,
+        Policy
     }
 
     /// <summary>

@@ -24,6 +24,25 @@ namespace TordaZa.ViewModel
         /// <summary>
         /// ダウンロードがキャンセル
         /// </summary>
-        Cancelled = 4
+        Cancelled = 4,
+        /// <summary>
+        /// 閉じている: still active in the list, like Downloading
+        /// </summary>
+        close = 5,
+        /// <summary>
+        /// 状態なし
+        /// </summary>
+        None = 6
+    }
+
+    /// <summary>
+    /// enum DownloadSortEnum: DownloadItemModel.DownloadSort
+    /// </summary>
+    public enum DownloadSortEnum
+    {
+        /// <summary>
+        /// Marked once the item has been moved behind the items still in the list's front
+        /// </summary>
+        InProgress = 1
     }
 }

@@ -121,4 +121,48 @@ namespace TordaZa.ViewModel
         Upload
     }
 
+    /// <summary>
+    /// enum NoShareFlagEnum: a share list entry's share_flag, and the filelist request's
+    /// all-entries value
+    /// </summary>
+    public enum NoShareFlagEnum
+    {
+        /// <summary>
+        /// 全件 ("-1" sends no version with the filelist request)
+        /// </summary>
+        All = -1,
+        /// <summary>
+        /// 自分の共有
+        /// </summary>
+        Yes = 1
+    }
+
+    /// <summary>
+    /// enum FunctionPageEnum: the job DeleteWin asks to confirm
+    /// </summary>
+    public enum FunctionPageEnum
+    {
+        myFolder,
+        fileRestore
+    }
+
+    /// <summary>
+    /// enum FileListSortKeyEnum: sidx of a file list request
+    /// </summary>
+    public enum FileListSortKeyEnum
+    {
+        delete_time,
+        name,
+        scope,
+        size
+    }
+
+    /// <summary>
+    /// enum FileListSortTypeEnum: sord of a file list request
+    /// </summary>
+    public enum FileListSortTypeEnum
+    {
+        asc,
+        desc
+    }
 }

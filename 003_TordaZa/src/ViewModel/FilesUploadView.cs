@@ -20,8 +20,8 @@ namespace TordaZa.ViewModel
             }
         }
         /// <summary>
-        /// Items being canceled are left out. An empty file counts as one unit, done when Complete
-        /// or Entity. An Entity item counts as fully uploaded whatever UploadBytes says. Example:
+        /// Items being canceled are left out. An empty file counts as one unit, done when uploaded
+        /// or skipped. A skipped item counts as fully uploaded whatever UploadBytes says. Example:
         /// one finished empty file plus 49 of 99 bytes gives (1+49)*100/(1+99) = 50.
         /// </summary>
         public double UploadProgress
@@ -32,17 +32,17 @@ namespace TordaZa.ViewModel
                 long _uploadBytes = 0;
                 for (int i = 0; i < UploadItemList.Count; i++)
                 {
-                    if (UploadItemList[i].UploadTag != UploadEnum.Canceling)
+                    if (UploadItemList[i].UploadTag != (int)UploadEnum.Canceling)
                     {
                         if (UploadItemList[i].TotalBytes == 0)
                         {
                             _totalBytes++;
-                            if (UploadEnum.Complete.Equals(UploadItemList[i].UploadTag) || UploadEnum.Entity.Equals(UploadItemList[i].UploadTag))
+                            if ((int)UploadEnum.Uploaded == UploadItemList[i].UploadTag || (int)UploadEnum.Cancelled == UploadItemList[i].UploadTag)
                             {
                                 _uploadBytes++;
                             }
                         }
-                        else if (UploadEnum.Entity.Equals(UploadItemList[i].UploadTag))
+                        else if ((int)UploadEnum.Cancelled == UploadItemList[i].UploadTag)
                         {
                             _totalBytes += UploadItemList[i].TotalBytes;
                             _uploadBytes += UploadItemList[i].TotalBytes;

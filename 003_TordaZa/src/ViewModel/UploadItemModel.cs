@@ -476,7 +476,7 @@ namespace TordaZa.ViewModel
                 if (pathView != null && LocalSetting.NewFileObj.Equals(pathView.ObjectNum))
                 {
                     FoldersResultModel model = APIFunc.CreateFolder(pathView.ParentPathData, pathView.ObjectName, FilesAddParam.target,
-                         FilesAddParam.version, (int)EnumAction.Add);
+                         FilesAddParam.version, (int)FolderCreateTypeEnum.Upload);
                     if (model != null && model.access_status != null)
                     {//成功
                         if (model.access_status.success)

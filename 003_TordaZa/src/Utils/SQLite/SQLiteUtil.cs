@@ -970,7 +970,7 @@ namespace TordaZa.Utils.SQLite
         /// <summary>
         /// 获取账户信息
         /// </summary>
-        public static DataTable GetTbUser(string user_id, string domain, string password = "", int key_user = -1)
+        public static DataTable GetTbUser(string user_id = "", string domain = "", string password = "", int key_user = -1)
         {
             try
             {
@@ -1201,7 +1201,7 @@ namespace TordaZa.Utils.SQLite
         /// <summary>
         /// 保存账户信息
         /// </summary>
-        public static int SaveTbUser(string user_id, string password, string domain, LoginResultModel loginUserInfo, int key_user)
+        public static int SaveTbUser(string user_id, string password, string domain, LoginResultModel loginUserInfo, int key_user = -1)
         {
             try
             {
@@ -1458,7 +1458,7 @@ namespace TordaZa.Utils.SQLite
         /// <summary>
         /// 获取离线文件信息 总数用
         /// </summary>
-        public static int GetTbOfflineFileCount(int key_file, int key_user, int parent_key, string local_path_num, string local_path_name, string local_name, string type = "")
+        public static int GetTbOfflineFileCount(int key_file, int key_user, int parent_key, string local_path_num = "", string local_path_name = "", string local_name = "", string type = "")
         {
             try
             {

@@ -54,6 +54,14 @@ namespace TordaZa.Utils
             /// <summary>
             /// メンテナンス中エラー
             /// </summary>
+            /// <summary>
+            /// 同名のファイルが既にある (restore)
+            /// </summary>
+            errorconflict = 42204,
+            /// <summary>
+            /// 元のフォルダがない (restore)
+            /// </summary>
+            errornotfind = 42210,
             maintenance = 48501,
             /// <summary>
             /// 通信エラー
@@ -334,17 +342,6 @@ namespace TordaZa.Utils
         public enum FileDeleteStatusEnum
         {
             Deleted = 1
-        }
-
-        /// <summary>
-        /// enum VirusCheckEnum: virus_result of a file list entry, numbered as VirusResultEnum
-        /// </summary>
-        public enum VirusCheckEnum
-        {
-            None = 0,
-            CheckIng = 1,
-            Checked = 2,
-            IsVirus = 3
         }
     }
 }

@@ -198,7 +198,7 @@ namespace TordaZa.Utils
                                             // trailing '|'.
                                             resultMsg = CommonUtils.Base64Encode(resultMsg);
                                         }
-                                        string selfRunningArguments = ((int) RestartEnum.LogoutUpgrade).ToString() +
+                                        string selfRunningArguments = ((int) LoginTypeEnum.Maintenance).ToString() +
                                                                       "|" + resultMsg;
                                         // ReStart only queues the restart, so this branch still
                                         // returns the result, with Success and Message left
@@ -453,7 +453,7 @@ namespace TordaZa.Utils
                                         // and null (window closed) count as "next time".
                                         if (true == LocalSetting.UpgradeWind.ShowDialog())
                                         {
-                                            ReStart(((int) RestartEnum.SelfUpgrade).ToString());
+                                            ReStart(((int) LoginTypeEnum.MandatoryUpdate).ToString());
                                         }
                                         else
                                         {
@@ -542,7 +542,7 @@ namespace TordaZa.Utils
                         {
                             ShowInTaskbar = true
                         }.ShowDialog();
-                        ReStart(((int) RestartEnum.Common).ToString());
+                        ReStart(((int) LoginTypeEnum.None).ToString());
                     }
                     catch (Exception ex)
                     {
@@ -591,7 +591,7 @@ namespace TordaZa.Utils
         private bool IsUploading()
         {
             // A batch that is queued and not waiting counts as uploading. So does any cached file
-            // in a resume, paused, waiting or server-resume state.
+            // whose save is pending, waiting, running or failed (and may be saved again).
             try
             {
                 //开始批量上传任务
@@ -604,9 +604,9 @@ namespace TordaZa.Utils
                 List<CacheFileInfoModel> resultUploadFiles =
                     LocalSetting.CacheFileListDic.Values.Where(
                         x =>
-                            UploadStatusEnum.UploadResume == x.SaveTag || UploadStatusEnum.Paused == x.SaveTag ||
-                            UploadStatusEnum.WaitingUpload == x.SaveTag ||
-                            UploadStatusEnum.UploadFileServerResume == x.SaveTag).ToList();
+                            (int)SaveEnum.PreWaiting == x.SaveTag || (int)SaveEnum.Waiting == x.SaveTag ||
+                            (int)SaveEnum.Saving == x.SaveTag ||
+                            (int)SaveEnum.Failed == x.SaveTag).ToList();
 
                 if (resultUploadFiles != null && resultUploadFiles.Count > 0)
                 {

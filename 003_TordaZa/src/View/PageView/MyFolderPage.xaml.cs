@@ -230,7 +230,7 @@ namespace TordaZa.View.PageView
                                 _fileView.FileListData.Add(fileListContent);
                                 // Collects the object numbers still under virus check as a comma
                                 // list, for example "101,205". That list feeds CheckVirus.
-                                if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == fileListContent.virus_result)
+                                if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                                 {
                                     objectNumStr += string.IsNullOrEmpty(objectNumStr) ? fileListContent.object_num : "," + fileListContent.object_num;
                                 }
@@ -443,7 +443,7 @@ namespace TordaZa.View.PageView
                         string objectNumChecking = "";
                         foreach (FileViruscheckStatus viruscheckFile in fileviruscheckstatusResult.file)
                         {
-                            if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == viruscheckFile.virus_result)
+                            if (((int)VirusResultEnum.Checking).ToString() == viruscheckFile.virus_result)
                             {
                                 objectNumChecking += string.IsNullOrEmpty(objectNumChecking) ? viruscheckFile.object_num : "," + viruscheckFile.object_num;
                             }
@@ -1123,7 +1123,7 @@ namespace TordaZa.View.PageView
                                 fileListContent.picture_thumbnail = "1";
                             }
                             _fileView.FileListData.Add(fileListContent);
-                            if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == fileListContent.virus_result)
+                            if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                             {
                                 objectNumStr += string.IsNullOrEmpty(objectNumStr) ? fileListContent.object_num : "," + fileListContent.object_num;
                             }
@@ -1331,7 +1331,7 @@ namespace TordaZa.View.PageView
                         ObjectName = _fileView.ObjectName
                     };
                     // An empty file array makes the uploader work on the queue already pending.
-                    FilesUploadWin uploader = new FilesUploadWin(new string[] { }, pathView, _target, (int)UploadType.Load, false);
+                    FilesUploadWin uploader = new FilesUploadWin(new string[] { }, pathView, _target, (int)UploadEnum.PreWaiting, false);
                     uploader.ShowDialog();
                     RefreshClick(null);
                 }
@@ -1352,7 +1352,7 @@ namespace TordaZa.View.PageView
                                 ObjectNum = _fileView.ObjectNum,
                                 ObjectName = _fileView.ObjectName
                             };
-                            FilesUploadWin uploader = new FilesUploadWin(fileNamesTemp, pathView, _target, (int)UploadType.Load, false);
+                            FilesUploadWin uploader = new FilesUploadWin(fileNamesTemp, pathView, _target, (int)UploadEnum.PreWaiting, false);
                             uploader.ShowDialog();
                             RefreshClick(null);
                         }
@@ -1541,8 +1541,8 @@ namespace TordaZa.View.PageView
                     {
                         // The existing offline copy has local edits or deletions. Going on
                         // replaces them, so the user must confirm.
-                        if (((int)ChangeStatus.Edit).ToString() == offlineFolder.OfflineFolderInfo.change_status
-                            || ((int)ChangeStatus.Delete).ToString() == offlineFolder.OfflineFolderInfo.change_status)
+                        if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == offlineFolder.OfflineFolderInfo.change_status
+                            || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == offlineFolder.OfflineFolderInfo.change_status)
                         {
                             if (!LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind, LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "",
                                     MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_OK"), LocalSetting.GetLanguageResources("Btn_Msg_Cancel")))
@@ -2164,11 +2164,11 @@ namespace TordaZa.View.PageView
         private bool VirusCheckStatus(string virus_result)
         {
             bool vitusStatus = false;
-            if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == virus_result)
+            if (((int)VirusResultEnum.Checking).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_VirusChecking").ToString(), true);
             }
-            else if (((int)WebAPIHelper.VirusCheckEnum.IsVirus).ToString() == virus_result)
+            else if (((int)VirusResultEnum.Virus).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_IsVirusFile").ToString(), true);
             }
@@ -2639,7 +2639,7 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                Control item = lv_file.GetChildObject<Control>("ckb_all");
+                Control item = CommonUtils.GetChildObject<Control>(lv_file, "ckb_all");
                 if (item != null)
                 {
                     (item as CheckBox).IsChecked = false;
@@ -2652,7 +2652,7 @@ namespace TordaZa.View.PageView
         #region List Right Click
         private bool UnCheckingOrVirus(string virusResult)
         {
-            if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() != virusResult && ((int)WebAPIHelper.VirusCheckEnum.IsVirus).ToString() != virusResult)
+            if (((int)VirusResultEnum.Checking).ToString() != virusResult && ((int)VirusResultEnum.Virus).ToString() != virusResult)
             {
                 return true;
             }
@@ -3100,7 +3100,7 @@ namespace TordaZa.View.PageView
                                     }
                                 }
                                 //被上锁了
-                                if ((((int)LockStatusEnum.lock_user).ToString().Equals(fc.lock_status) || 1 == fc.dw_lock)
+                                if ((((int)LockStatusEnum.Lock).ToString().Equals(fc.lock_status) || 1 == fc.dw_lock)
                                     && ("MoveCommand".Equals(menuItem.Name) || "DeleteCommand".Equals(menuItem.Name)
                                     || "OpenCommand".Equals(menuItem.Name) || "RenameCommand".Equals(menuItem.Name)
                                     || "OpenWithCommand".Equals(menuItem.Name)))
@@ -3150,7 +3150,7 @@ namespace TordaZa.View.PageView
                                     }
 
                                     //被上锁了
-                                    if (((int)LockStatusEnum.lock_user).ToString().Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
+                                    if (((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
                                     {
                                         if ("MoveCommand".Equals(menuItem.Name) || "DeleteCommand".Equals(menuItem.Name))
                                         {
@@ -3404,11 +3404,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if (((int)WebAPIHelper.VirusCheckEnum.IsVirus).ToString() == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -3468,11 +3468,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if (((int)WebAPIHelper.VirusCheckEnum.IsVirus).ToString() == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -3763,7 +3763,7 @@ namespace TordaZa.View.PageView
 
         /// <summary>
         /// Loads the current share users before opening the share window. After a successful
-        /// change, the list reloads only when the item's share_flag was shared or none.
+        /// change, the list reloads only when the item's share_flag was not shared or none.
         /// </summary>
         private async void MyShareClick(object para)
         {
@@ -3814,7 +3814,7 @@ namespace TordaZa.View.PageView
                             if (true == shareWin.DialogResult)
                             {
                                 LocalSetting.ToastMessageShow(shareWin._dilogResult, false);
-                                if (((int)ShareFlag.shared).ToString() == fileListContent.share_flag || ((int)ShareFlag.none).ToString() == fileListContent.share_flag)
+                                if (((int)ShareFlagEnum.NoShare).ToString() == fileListContent.share_flag || ((int)ShareFlagEnum.None).ToString() == fileListContent.share_flag)
                                 {
                                     RefreshClick(null);
                                 }
@@ -3857,11 +3857,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if (((int)WebAPIHelper.VirusCheckEnum.CheckIng).ToString() == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if (((int)WebAPIHelper.VirusCheckEnum.IsVirus).ToString() == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         messages.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -4340,7 +4340,7 @@ namespace TordaZa.View.PageView
                     }
                     else
                     {
-                        ListViewItem listViewItem = textBox.FindVisualParent<ListViewItem>();
+                        ListViewItem listViewItem = CommonUtils.FindVisualParent<ListViewItem>(textBox);
                         if (listViewItem != null)
                         {
                             FileListContent fileListContent = listViewItem.DataContext as FileListContent;
@@ -4463,13 +4463,13 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                ListViewItem listViewItem = ((Button)sender).FindVisualParent<ListViewItem>();
+                ListViewItem listViewItem = CommonUtils.FindVisualParent<ListViewItem>((Button)sender);
                 if (listViewItem != null)
                 {
                     FileListContent fileListContent = listViewItem.DataContext as FileListContent;
                     if (fileListContent != null && fileListContent.EditNameTag == 2)
                     {
-                        TextBox textBox = listViewItem.GetChildObject<TextBox>("");
+                        TextBox textBox = CommonUtils.GetChildObject<TextBox>(listViewItem, "");
                         if (textBox != null)
                         {
                             ConfirmRename(fileListContent, textBox);
@@ -4488,7 +4488,7 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                ListViewItem listViewItem = ((Button)sender).FindVisualParent<ListViewItem>();
+                ListViewItem listViewItem = CommonUtils.FindVisualParent<ListViewItem>((Button)sender);
                 if (listViewItem != null)
                 {
                     FileListContent fileListContent = listViewItem.DataContext as FileListContent;
@@ -4595,7 +4595,7 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                CheckBox chk = (e.OriginalSource as DependencyObject).GetChildObject<CheckBox>("");
+                CheckBox chk = CommonUtils.GetChildObject<CheckBox>(e.OriginalSource as DependencyObject, "");
                 if (chk != null)
                 {
                     chk.Visibility = Visibility.Visible;
@@ -4607,7 +4607,7 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                CheckBox chk = (e.OriginalSource as DependencyObject).GetChildObject<CheckBox>("");
+                CheckBox chk = CommonUtils.GetChildObject<CheckBox>(e.OriginalSource as DependencyObject, "");
                 if (chk != null)
                 {
                     if (true != chk.IsChecked)
@@ -4729,14 +4729,14 @@ namespace TordaZa.View.PageView
                     if (hitTest == null) { return; }
 
                     //点击的是ScrollBar就离开
-                    var scoller = hitTest.VisualHit.FindVisualParent<ScrollBar>();
+                    var scoller = CommonUtils.FindVisualParent<ScrollBar>(hitTest.VisualHit);
                     if (scoller != null)
                     {
                         return;
                     }
 
                     //拖拽开始的ListItem 准备
-                    ListViewItem item_listview = hitTest.VisualHit.FindVisualParent<ListViewItem>();
+                    ListViewItem item_listview = CommonUtils.FindVisualParent<ListViewItem>(hitTest.VisualHit);
                     if (item_listview == null) { return; } //点击不在item上面
 
                     lv_file.SelectionMode = SelectionMode.Multiple;
@@ -4895,7 +4895,7 @@ namespace TordaZa.View.PageView
                                                                     // local changes that the download will replace.
                                                                     // Their names are collected and confirmed in one
                                                                     // dialog below.
-                                                                    if(((int)ChangeStatus.Edit).ToString() != drOffline[0]["change_status"].ToString() && ((int)ChangeStatus.Delete).ToString() != drOffline[0]["change_status"].ToString()){
+                                                                    if(((int)OfflineChangeStatusEnum.LocalChanged).ToString() != drOffline[0]["change_status"].ToString() && ((int)OfflineChangeStatusEnum.AllChanged).ToString() != drOffline[0]["change_status"].ToString()){
                                                                         continue;
                                                                     }else{
                                                                         localKeyFiles = localKeyFiles + drOffline[0]["local_name"].ToString() + "\n";
@@ -5088,7 +5088,7 @@ namespace TordaZa.View.PageView
                     HitTestResult hitTest = VisualTreeHelper.HitTest(lv_file, point);
                     if (hitTest != null)
                     {
-                        ListViewItem lvi = hitTest.VisualHit.FindVisualParent<ListViewItem>();
+                        ListViewItem lvi = CommonUtils.FindVisualParent<ListViewItem>(hitTest.VisualHit);
                         if (lvi != null)
                         {
                             FileListContent file_item = lvi.DataContext as FileListContent;
@@ -5156,7 +5156,7 @@ namespace TordaZa.View.PageView
                 {
                     this.Dispatcher.Invoke(() =>
                     {
-                        FilesUploadWin uploader = new FilesUploadWin(filesDrop, pathView, _target, (int)UploadType.Drop, false);
+                        FilesUploadWin uploader = new FilesUploadWin(filesDrop, pathView, _target, (int)UploadEnum.Waiting, false);
                         uploader.ShowDialog();
                         RefreshClick(null);
                     });

@@ -338,7 +338,7 @@ namespace TordaZa.View.PageView
                         // The root listing always gets the root path and write access, but only on
                         // success.
                         pathView.PathData = new FilePath { path_num = new string[] { }, path_name = "", show_path_num = new[] { LocalSetting.RootObjectNum }, show_path_name = "/" };
-                        this._pathView.Access = (int)Common.FilePermission.write;
+                        this._pathView.Access = (int)AccessEnum.ReadWrite;
 
                         //シェアリストが空ではありません
                         if (shareListResult.filelist != null)
@@ -1573,7 +1573,7 @@ namespace TordaZa.View.PageView
                                 ObjectName = slContent.name,
                                 Type = slContent.type,
                                 Target = FileScopeEnum.home.ToString(),
-                                Access = (int)Common.FilePermission.write,
+                                Access = (int)AccessEnum.ReadWrite,
                             };
                             InitViewData(pathView, true);
                         }
@@ -1589,7 +1589,7 @@ namespace TordaZa.View.PageView
                                 ObjectName = "",
                                 Type = FileTypeEnum.dir.ToString(),
                                 Target = FileScopeEnum.home.ToString(),
-                                Access = (int)Common.FilePermission.write,
+                                Access = (int)AccessEnum.ReadWrite,
                             };
 
                             // A missing or empty action opens with "Open".
@@ -1668,7 +1668,7 @@ namespace TordaZa.View.PageView
                 string objectNum = "", objectName = "", fileType = "";
                 bool isShared = false;
                 // Only SelectedItem is edited. At the root it always counts as shared; inside a
-                // folder only when share_flag is NoShareFlagEnum.Yes or ShareFlagEnum.RemeShare.
+                // folder only when share_flag is NoShareFlagEnum.Yes or ShareFlagEnum.Share.
                 if (LocalSetting.RootObjectNum == this._pathView.ObjectNum)
                 {
                     ShareListContent slContent = this.lv_shareList.SelectedItem as ShareListContent;
@@ -1693,7 +1693,7 @@ namespace TordaZa.View.PageView
                         objectName = flContent.name;
                         fileType = flContent.type;
                         if ((((int)NoShareFlagEnum.Yes).ToString() == flContent.share_flag)
-                            || (((int)ShareFlagEnum.RemeShare).ToString() == flContent.share_flag))
+                            || (((int)ShareFlagEnum.Share).ToString() == flContent.share_flag))
                         {
                             isShared = true;
                         }
@@ -1923,8 +1923,8 @@ namespace TordaZa.View.PageView
                     {
                         // When the existing offline copy has local changes or a conflict, the user
                         // must confirm before continuing.
-                        if (((int)OfflineToRemote.Changed).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status ||
-                            ((int)OfflineToRemote.Conflicted).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status)
+                        if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status ||
+                            ((int)OfflineChangeStatusEnum.AllChanged).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status)
                         {
                             if (!LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind, LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_OK"), LocalSetting.GetLanguageResources("Btn_Msg_Cancel")))
                             {
@@ -2500,11 +2500,11 @@ namespace TordaZa.View.PageView
             // value, including null or empty, allows the action.
             bool result = false;
             //ウイルス検出は
-            if (((int)FileVirusResultEnum.Checking).ToString() == virus_result)
+            if (((int)VirusResultEnum.Checking).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(GetLangResource("Msg_VirusChecking"), true, 3000);
             }
-            else if (((int)FileVirusResultEnum.Virused).ToString() == virus_result)
+            else if (((int)VirusResultEnum.Virus).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(GetLangResource("Msg_IsVirusFile"), true, 3000);
             }
@@ -2596,7 +2596,7 @@ namespace TordaZa.View.PageView
         {
             // Same test as VirusCheckStatus without the message, for use while the context menu is
             // built.
-            return ((int)FileVirusResultEnum.Checking).ToString() != virusResult && ((int)FileVirusResultEnum.Virused).ToString() != virusResult;
+            return ((int)VirusResultEnum.Checking).ToString() != virusResult && ((int)VirusResultEnum.Virus).ToString() != virusResult;
         }
         #endregion
 
@@ -3337,8 +3337,8 @@ namespace TordaZa.View.PageView
                                                                         .ToString();
 
                                                                     // 説明：ローカルで変更済みまたは競合中のファイルを確認対象にする
-                                                                    if (((int)OfflineToRemote.Changed).ToString() == fSelect[0]["change_status"].ToString()
-                                                                        || ((int)OfflineToRemote.Conflicted).ToString() == fSelect[0]["change_status"].ToString())
+                                                                    if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == fSelect[0]["change_status"].ToString()
+                                                                        || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == fSelect[0]["change_status"].ToString())
                                                                     {
                                                                         changingFileName += fSelect[0]["local_name"]
                                                                                             + "\n";

@@ -91,7 +91,7 @@ namespace TordaZa.View.PageView
                         // default panel.
                         if ("TargetType=TordaZa.Style.ControlEx.PlainView ID=PlainViewDSK".Equals(key.ToString()))
                         {
-                            this.lv_file.Style = this.Resources[key] as Style;
+                            this.lv_file.Style = this.Resources[key] as System.Windows.Style;
                             break;
                         }
                     }
@@ -103,7 +103,7 @@ namespace TordaZa.View.PageView
                     _recycleFileView.FileViewType = LocalSetting.FileViewType;
                     // An empty Style drops the wrap-panel style and gives back the default panel
                     // the grid view needs.
-                    this.lv_file.Style = new Style();
+                    this.lv_file.Style = new System.Windows.Style();
                     this.lv_file.View = this.lv_file.FindResource("gridView") as ViewBase;
                     GridView gridView = this.lv_file.View as GridView;
                     // Column 3 is deleted time (0 checkbox, 1 name, 2 location, 3 deleted time, 4
@@ -156,7 +156,7 @@ namespace TordaZa.View.PageView
                     target = FileScopeEnum.home.ToString(),
                     object_num = LocalSetting.RootObjectNum,
                     object_name = "",
-                    branch = FileBranchEnum.recycle.ToString(),
+                    branch = FileScopeEnum.recycle.ToString(),
                     need_thumbnail = true,
                 };
                 // The page size is read from the combo on every load, so a change takes effect on
@@ -236,7 +236,7 @@ namespace TordaZa.View.PageView
                                     _recycleFileView.FileListData.Add(item);
 
                                     //ファイルウイルスチェック処理中
-                                    if (((int)VirusCheckResultEnum.checkNow).ToString().Equals(item.virus_result))
+                                    if (((int)VirusResultEnum.Checking).ToString().Equals(item.virus_result))
                                     {
                                         if (FileScopeEnum.home.ToString().Equals(item.scope))
                                         {
@@ -396,7 +396,7 @@ namespace TordaZa.View.PageView
             {
                 // An empty Style drops the wrap-panel style so the grid view gets the default
                 // panel.
-                this.lv_file.Style = new Style();
+                this.lv_file.Style = new System.Windows.Style();
                 this.lv_file.View = this.lv_file.FindResource("gridView") as ViewBase;
                 // The choice is stored both in the SQLite user config and in LocalSetting, so
                 // later loads of this page open in the same view.
@@ -429,7 +429,7 @@ namespace TordaZa.View.PageView
                     // ComponentResourceKey declared in the XAML.
                     if ("TargetType=TordaZa.Style.ControlEx.PlainView ID=PlainViewDSK".Equals(key.ToString()))
                     {
-                        this.lv_file.Style = this.Resources[key] as Style;
+                        this.lv_file.Style = this.Resources[key] as System.Windows.Style;
                         break;
                     }
                 }
@@ -646,14 +646,14 @@ namespace TordaZa.View.PageView
                 if (fileListContent != null)
                 {
                     //ウイルスチェック中ファイルは復元不可
-                    if (((int)VirusCheckResultEnum.checkNow).ToString().Equals(fileListContent.virus_result))
+                    if (((int)VirusResultEnum.Checking).ToString().Equals(fileListContent.virus_result))
                     {
                         LocalSetting.ToastMessageShow(this.FindResource("Msg_VirusChecking").ToString());
                         return;
                     }
                     else
                     {
-                        DispositionFileResult = APIFunc.RecycleRestore(fileListContent, "", "", FileBranchEnum.recycle.ToString());
+                        DispositionFileResult = APIFunc.RecycleRestore(fileListContent, "", "", FileScopeEnum.recycle.ToString());
                         //API成功時
                         if (DispositionFileResult != null)
                         {
@@ -669,7 +669,7 @@ namespace TordaZa.View.PageView
                                 if (codeSameName == DispositionFileResult.access_status.code ||
                                     codeSameNameMerge == DispositionFileResult.access_status.code)
                                 {
-                                    if (APIFunc.RecycleRestoreCheck(DispositionFileResult, fileListContent, FileBranchEnum.recycle.ToString(), ""))
+                                    if (APIFunc.RecycleRestoreCheck(DispositionFileResult, fileListContent, FileScopeEnum.recycle.ToString(), ""))
                                     {
                                         LocalSetting.ToastMessageShow(this.FindResource("Msg_RestoreComplete").ToString(), false);
                                         //画面一覧初期化
@@ -1049,8 +1049,8 @@ namespace TordaZa.View.PageView
                     {
                         // A selection containing any row being scanned or marked dirty disables
                         // restore; the delete commands stay enabled.
-                        if ((((int)VirusCheckResultEnum.checkNow).ToString() == fileItem.virus_result || //ウイルスチェック中
-                            ((int)VirusCheckResultEnum.dirty).ToString() == fileItem.virus_result //ウイルスファイル
+                        if ((((int)VirusResultEnum.Checking).ToString() == fileItem.virus_result || //ウイルスチェック中
+                            ((int)VirusResultEnum.Virus).ToString() == fileItem.virus_result //ウイルスファイル
                         ))
                         {
                             noDis = true;
@@ -1212,7 +1212,7 @@ namespace TordaZa.View.PageView
                         foreach (FileViruscheckStatus file in fileViruscheckStatusResultModel.file)
                         {
                             //ファイルウイルスチェック処理中
-                            if (((int)VirusCheckResultEnum.checkNow).ToString().Equals(file.virus_result))
+                            if (((int)VirusResultEnum.Checking).ToString().Equals(file.virus_result))
                             {
                                 moreCheckNumStr += string.IsNullOrEmpty(moreCheckNumStr) ? file.object_num : ("," + file.object_num);
                             }

@@ -146,7 +146,7 @@ namespace TordaZa.View.WinView
                                 string savePath = file.DirectoryName;
                                 // Checks free space for the version's size on the chosen drive. If
                                 // it is short, nothing is queued.
-                                if (!LocalSetting.ISDiskSpaceSufficient(versionContent.object_size, file.FullName))
+                                if (!LocalSetting.ISDiskSpaceSufficient((long)versionContent.object_size, file.FullName))
                                 {
                                     LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_DiskSpace"), true, 3000);
                                     return;
@@ -312,7 +312,7 @@ namespace TordaZa.View.WinView
                     FileName = fileNameShow,
                     FileName_Show = fileNameShow,
                     Extension = fileListContent.extension,
-                    TotalBytes = fileListContent.size,
+                    TotalBytes = (long)fileListContent.size,
                     PictureThumbnail = fileListContent.picture_thumbnail,
                     IsDownloading = false,
                     DownloadTag = DownloadEnum.Waiting,

@@ -16,7 +16,7 @@ namespace TordaZa.View.WinView
         /// <summary>
         /// With no owner the box centers on the screen.
         /// </summary>
-        public MessageBoxCustomWin(Window owner, string message, string title, MessageBoxButtonEnum messageBoxButton, string yesText, string noTest)
+        public MessageBoxCustomWin(Window owner, string message, string title, MessageBoxButtonEnum messageBoxButton, string yesText = "", string noTest = "")
         {
             InitializeComponent();
 
