@@ -2640,6 +2640,12 @@ namespace TordaZa
         {
             try
             {
+                // A row's bar gets its first value while Refresh rebuilds the rows, before it is
+                // loaded; refreshing again then would never end.
+                if (!((FrameworkElement)sender).IsLoaded)
+                {
+                    return;
+                }
                 lv_Download.Dispatcher.Invoke(new Action(() =>
                 {
                     lv_Download.Items.Refresh();
@@ -2650,6 +2656,10 @@ namespace TordaZa
 
         private void Txt_ShowSize_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (!((FrameworkElement)sender).IsLoaded)
+            {
+                return;
+            }
             lv_Download.Dispatcher.Invoke(new Action(() =>
             {
                 lv_Download.Items.Refresh();
