@@ -80,9 +80,9 @@ namespace TordaZa.View.WinView
                         model.EditFileName = "";
                         // Rows in any of these three statuses start with SyncTag 1, and all other
                         // rows start at 0.
-                        if (((int)ChangeSyncStatus.ChangedSynched).ToString() == model.change_status ||
-                            ((int)ChangeSyncStatus.ChangedSyncedNeedPull).ToString() == model.change_status ||
-                            ((int)ChangeSyncStatus.ChangedDeletedNeedPull).ToString() == model.change_status)
+                        if (((int)OfflineChangeStatusEnum.ServerNoAccess).ToString() == model.change_status ||
+                            ((int)OfflineChangeStatusEnum.ServerChanged).ToString() == model.change_status ||
+                            ((int)OfflineChangeStatusEnum.ServerDeleted).ToString() == model.change_status)
                         {
                             model.SyncTag = 1;
                         }
@@ -252,10 +252,10 @@ namespace TordaZa.View.WinView
                 if (drow != null)
                 {
                     var model = drow.DataContext as CacheFileInfoModel;
-                    if (model != null && (int)CacheSaveStatusTag.SaveNeedConfirm == model.SaveTag)
+                    if (model != null && (int)SaveEnum.Failed == model.SaveTag)
                     {
                         //保存状态设置为保存中
-                        model.SaveTag = (int)CacheSaveStatusTag.SaveSaving;
+                        model.SaveTag = (int)SaveEnum.Waiting;
                         model.EditSaving(Path.Combine(model.Downloaded_Path, model.FileName));
                         model.DeleteSelection = false;
                         dg_EditUpload.Items.Refresh();
@@ -286,10 +286,10 @@ namespace TordaZa.View.WinView
                 if (drow != null)
                 {
                     var model = drow.DataContext as CacheFileInfoModel;
-                    if (model != null && (int)CacheSaveStatusTag.SaveNeedConfirm == model.SaveTag)
+                    if (model != null && (int)SaveEnum.Failed == model.SaveTag)
                     {
                         //保存状态设置为已取消
-                        model.SaveTag = (int)CacheSaveStatusTag.SaveCanceled;
+                        model.SaveTag = (int)SaveEnum.Cancelled;
                         model.DeleteSelection = false;
                         dg_EditUpload.Items.Refresh();
                     }
@@ -529,7 +529,7 @@ namespace TordaZa.View.WinView
                                     filesOfflineChanged.size = (long)filesOfflineChanged.FileAttributeServer.size;
                                     filesOfflineChanged.access = filesOfflineChanged.FileAttributeServer.access.ToString() ?? "";
                                     filesOfflineChanged.name = name;
-                                    filesOfflineChanged.change_status = ((int)ChangeSyncStatus.Synched).ToString();
+                                    filesOfflineChanged.change_status = ((int)OfflineChangeStatusEnum.None).ToString();
 
                                     // The SQLite record is written only after every field and
                                     // change_status have been updated.
@@ -828,9 +828,9 @@ namespace TordaZa.View.WinView
                                 if (jsonResults.result.access_status.code != null)
                                 {
                                     // Success is judged by the JSON status code matching the
-                                    // numeric value of APIResponseCodeEnum.Success, not by the
+                                    // numeric value of ResultCodeEnum.success, not by the
                                     // HTTP status.
-                                    if ("" + (int)APIResponseCodeEnum.Success == jsonResults.result.access_status.code.ToString())
+                                    if ("" + (int)WebAPIHelper.ResultCodeEnum.success == jsonResults.result.access_status.code.ToString())
                                     {
                                         result_json = "true";
                                         return result_json;
@@ -916,8 +916,8 @@ namespace TordaZa.View.WinView
                     FilesGetRequest = filesGetRequestData,
                     OfflineFileInfo = filesOfflineChanged,
                     ObjectNum = filesOfflineChanged.object_num,
-                    Version = ((int)CacheFileModel.CacheFileVersionEnum.current).ToString(),
-                    DownloadType = (int)DownloadTypeEnum.Cache,
+                    Version = ((int)CacheFileVersionEnum.current).ToString(),
+                    DownloadType = (int)DownloadTypeEnum.Offline,
                     FileDownloadPath = GetLocalFullPath(filesOfflineChanged.local_path_name, ""),
                     FileName = filesOfflineChanged.local_name,
                     FileName_Show = filesOfflineChanged.local_name,

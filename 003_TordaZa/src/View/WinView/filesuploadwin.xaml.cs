@@ -378,7 +378,7 @@ namespace TordaZa.View.WinView
                         TotalBytes = fileInfo.Length,
                         IsUploading = false,
                         FileName = fileInfo.Name,
-                        Size = fileInfo.Length.FileSizeConvert(),
+                        Size = CommonUtils.FileSizeConvert(fileInfo.Length),
                         UpdatedTime = fileInfo.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo),
                         FileType = FileTypeEnum.file.ToString(),
                         TaskId = _taskId,
@@ -592,7 +592,7 @@ namespace TordaZa.View.WinView
                 ((Button)sender).IsEnabled = false;
                 // The button was disabled first, so further presses on this row do nothing, even
                 // when the tag is no longer 4.
-                var dataRow = (sender as Button)?.FindVisualParent<DataGridRow>();
+                var dataRow = CommonUtils.FindVisualParent<DataGridRow>(sender as Button);
                 if (dataRow != null)
                 {
                     var uploaddItem = dataRow.DataContext as UploadItemModel;
@@ -616,7 +616,7 @@ namespace TordaZa.View.WinView
             {
                 ((Button)sender).IsEnabled = false;
                 // Same as the confirm button, except that an item at 4 becomes 6 instead of 0.
-                var dataRow = (sender as Button)?.FindVisualParent<DataGridRow>();
+                var dataRow = CommonUtils.FindVisualParent<DataGridRow>(sender as Button);
                 if (dataRow != null)
                 {
                     var uploaddItem = dataRow.DataContext as UploadItemModel;
