@@ -1,100 +1,17 @@
-#pragma warning disable 1591
-
 namespace TordaZa.View.WinView
 {
     using TordaZa.Style.ControlEx;
     using TordaZa.Utils;
     using System;
-    using System.CodeDom.Compiler;
-    using System.ComponentModel;
-    using System.Diagnostics;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Markup;
     
     
     /// <summary>
     /// DownloadLinkMailTemplateWin
     /// </summary>
-    public class DownloadLinkMailTemplateWin : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class DownloadLinkMailTemplateWin : System.Windows.Window
     {
-        
-        #line 24 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.Grid grid_Main;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 31 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_Note;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 34 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal TordaZa.Style.ControlEx.ButtonExt btn_MailTemplatePreview;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 35 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal TordaZa.Style.ControlEx.TextBoxExt txt_Title;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 36 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_TitleTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 41 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_Content1st;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 44 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal TordaZa.Style.ControlEx.TextBoxExt txt_Content2nd;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 47 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_Content3rd;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 50 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_Content2ndTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 60 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal TordaZa.Style.ControlEx.ButtonExt btn_Cancel;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 63 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-        internal TordaZa.Style.ControlEx.ButtonExt btn_Close;
-        
-        #line default
-        #line hidden
-        private bool _contentLoaded;
         
         public string Mail_Tile = "";
         
@@ -206,78 +123,6 @@ namespace TordaZa.View.WinView
             {
                 LogUtil.Error(ex);
             }
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/TordaZa;component/view/winview/downloadlinkmailtemplatewin.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\..\view\WinView\DownloadLinkMailTemplateWin.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-                this.grid_Main = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 2:
-                this.txb_Note = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 3:
-                this.btn_MailTemplatePreview = ((TordaZa.Style.ControlEx.ButtonExt)(target));
-                return;
-            case 4:
-                this.txt_Title = ((TordaZa.Style.ControlEx.TextBoxExt)(target));
-                return;
-            case 5:
-                this.txb_TitleTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 6:
-                this.txb_Content1st = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 7:
-                this.txt_Content2nd = ((TordaZa.Style.ControlEx.TextBoxExt)(target));
-                return;
-            case 8:
-                this.txb_Content3rd = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 9:
-                this.txb_Content2ndTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 10:
-                this.btn_Cancel = ((TordaZa.Style.ControlEx.ButtonExt)(target));
-                return;
-            case 11:
-                this.btn_Close = ((TordaZa.Style.ControlEx.ButtonExt)(target));
-                return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 namespace TordaZa.View.WinView
 {
     using TordaZa.Model.Parameters;
@@ -7,118 +5,16 @@ namespace TordaZa.View.WinView
     using TordaZa.Style.ControlEx;
     using TordaZa.Utils;
     using System;
-    using System.CodeDom.Compiler;
-    using System.ComponentModel;
-    using System.Diagnostics;
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Markup;
     
     
     /// <summary>
     /// EmailInfoWin
     /// </summary>
-    public class EmailInfoWin : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class EmailInfoWin : System.Windows.Window
     {
-        
-        #line 44 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.Grid grid_Content;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 48 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_SubTitle;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 51 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBox txt_MailAdress;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 52 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_MailAdressTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 55 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBox txt_Name;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 56 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_NameTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 59 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBox txt_CompanyName;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 60 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_CompanyNameTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 63 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBox txt_PhoneNumber;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 64 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_PhoneNumberTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 67 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBox txt_Memo;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 68 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal System.Windows.Controls.TextBlock txb_MemoTip;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 71 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal TordaZa.Style.ControlEx.ButtonExt btn_Cancel;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 74 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-        internal TordaZa.Style.ControlEx.ButtonExt btn_signin;
-        
-        #line default
-        #line hidden
-        private bool _contentLoaded;
         /// <summary>
         /// 返回结果
         /// </summary>
@@ -338,87 +234,6 @@ namespace TordaZa.View.WinView
             {
                 LogUtil.Error(ex);
             }
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/TordaZa;component/view/winview/emailinfowin.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\..\view\WinView\EmailInfoWin.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-                this.grid_Content = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 2:
-                this.txb_SubTitle = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 3:
-                this.txt_MailAdress = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 4:
-                this.txb_MailAdressTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 5:
-                this.txt_Name = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 6:
-                this.txb_NameTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 7:
-                this.txt_CompanyName = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 8:
-                this.txb_CompanyNameTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 9:
-                this.txt_PhoneNumber = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 10:
-                this.txb_PhoneNumberTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 11:
-                this.txt_Memo = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 12:
-                this.txb_MemoTip = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 13:
-                this.btn_Cancel = ((TordaZa.Style.ControlEx.ButtonExt)(target));
-                return;
-            case 14:
-                this.btn_signin = ((TordaZa.Style.ControlEx.ButtonExt)(target));
-                return;
-            }
-            this._contentLoaded = true;
         }
     }
 }
