@@ -1649,6 +1649,103 @@ namespace TordaZa.View
         }
 
         /// <summary>
+        /// バックアップ世代一覧リスト取得
+        /// </summary>
+        /// <param name="pathView">バックアップパス情報</param>
+        /// <param name="searchCondition">次へ・前へ検索条件</param>
+        /// <returns>BackupGenerationListResultModel</returns>
+        public static BackupGenerationListResultModel GetBackupGenerationList(BackupPathViewModel pathView, BackupSearchCondition searchCondition)
+        {
+            // The list returned follows from how far the path is filled in: no region gives the
+            // regions, a region its generations, a generation its branches, a branch its users.
+            BackupGenerationListRequestModel backupGenerationListRequest = new BackupGenerationListRequestModel()
+            {
+                target = pathView.Target,
+                backup_region = pathView.BackupRegion,
+                generation_num = pathView.GenerationNum,
+                branch = pathView.Branch
+            };
+            // A PageRowNum of 0 means no paging, as in GetFilelist.
+            if (searchCondition.PageRowNum != 0)
+            {
+                backupGenerationListRequest.rows = searchCondition.PageRowNum;
+                backupGenerationListRequest.page = searchCondition.CurrentPageNo;
+                backupGenerationListRequest.sidx = searchCondition.SortKey;
+                backupGenerationListRequest.sord = searchCondition.SortType;
+            }
+            return CommonResultFunc<BackupGenerationListRequestModel, BackupGenerationListResultModel>(backupGenerationListRequest, "backup-generation-list", "GET", true);
+        }
+
+        /// <summary>
+        /// バックアップファイルフォルダ一覧取得
+        /// </summary>
+        /// <param name="pathView">バックアップパス情報（対象フォルダと親フォルダのパス）</param>
+        /// <param name="searchCondition">次へ・前へ検索条件</param>
+        /// <returns>FilelistResultModel</returns>
+        public static FilelistResultModel GetBackupFilelist(BackupPathViewModel pathView, BackupSearchCondition searchCondition)
+        {
+            // As in GetFilelist, the path sent is the parent's and the object is the folder itself.
+            BackupFileListRequestModel backupFileListRequest = new BackupFileListRequestModel()
+            {
+                target = pathView.Target,
+                path_num = pathView.ParentBackupPathData?.path_num,
+                path_name = pathView.ParentBackupPathData?.path_name,
+                object_num = pathView.ObjectNum,
+                object_name = pathView.ObjectName,
+                branch = pathView.Branch,
+                need_thumbnail = true,
+                generation_num = pathView.GenerationNum,
+                backup_user_num = pathView.BackupUserNum,
+                backup_region = pathView.BackupRegion
+            };
+            // A PageRowNum of 0 means no paging: the whole folder comes back in one list.
+            if (searchCondition.PageRowNum != 0)
+            {
+                backupFileListRequest.rows = searchCondition.PageRowNum;
+                backupFileListRequest.page = searchCondition.CurrentPageNo;
+                backupFileListRequest.sidx = searchCondition.SortKey;
+                backupFileListRequest.sord = searchCondition.SortType;
+            }
+            return CommonResultFunc<BackupFileListRequestModel, FilelistResultModel>(backupFileListRequest, "backup-filelist", "GET", true);
+        }
+
+        /// <summary>
+        /// バックアップファイルフォルダ一覧検索
+        /// </summary>
+        /// <param name="pathView">検索を始めるフォルダ</param>
+        /// <param name="searchCondition">検索条件</param>
+        /// <returns>FilelistResultModel</returns>
+        public static FilelistResultModel GetBackupFilelistSearch(BackupPathViewModel pathView, BackupSearchCondition searchCondition)
+        {
+            // The search starts at the folder shown, so its own path is sent, not its parent's.
+            return CommonResultFunc<BackupFileListSearchRequestModel, FilelistResultModel>(new BackupFileListSearchRequestModel()
+            {
+                target = pathView.Target,
+                keyword = searchCondition.Keyword,
+                extension = searchCondition.Extension,
+                scope = searchCondition.SearchScope,
+                rows = searchCondition.PageRowNum,
+                page = searchCondition.CurrentPageNo,
+                path_num = pathView.BackupPathData?.path_num,
+                path_name = pathView.BackupPathData?.path_name,
+                branch = pathView.Branch,
+                backup_region = pathView.BackupRegion,
+                generation_num = pathView.GenerationNum,
+                backup_user_num = pathView.BackupUserNum
+            }, "backup-filelist-search", "GET", true);
+        }
+
+        /// <summary>
+        /// バックアップファイル取得（ダウンロードURL）
+        /// </summary>
+        /// <param name="filesBackupRequest"></param>
+        /// <returns>ファイルを取得ResultModel</returns>
+        public static FilesGetResultModel GetBackupFiles(FilesBackupRequestModel filesBackupRequest)
+        {
+            return CommonResultFunc<FilesBackupRequestModel, FilesGetResultModel>(filesBackupRequest, "backup-files", "GET", true);
+        }
+
+        /// <summary>
         /// メールアドレス帳取得
         /// </summary>
         /// <returns></returns>
