@@ -1308,7 +1308,7 @@ namespace TordaZa
             }
         }
 
-        public static bool DownloadFile(FileListContent fileListContent, string fileNameShow, FilePath filePath, string target, string fileDownloadPath, string operationOrigin, string fromUserNum, OfflineFileInfoModel offlineFileInfo = null)
+        public static bool DownloadFile(FileListContent fileListContent, string fileNameShow, FilePath filePath, string target, string fileDownloadPath, string operationOrigin, string fromUserNum, OfflineFileInfoModel offlineFileInfo = null, FilesBackupRequestModel filesBackupRequest = null)
         {
             try
             {
@@ -1355,6 +1355,16 @@ namespace TordaZa
                         }
                     }
                 };
+                // A file of a backup keeps the backup's region, user and generation: the path and
+                // file built above go into that request, and it is the one sent.
+                if (filesBackupRequest != null)
+                {
+                    filesBackupRequest.target = fileGetRequest.target;
+                    filesBackupRequest.path_num = fileGetRequest.path_num;
+                    filesBackupRequest.path_name = fileGetRequest.path_name;
+                    filesBackupRequest.file_list = fileGetRequest.file_list;
+                    fileGetRequest = filesBackupRequest;
+                }
 
                 if (!string.IsNullOrEmpty(operationOrigin))
                 {

@@ -354,7 +354,8 @@ namespace TordaZa.ViewModel
                     }
                     return false;
                 }
-                FilesGetResultModel filesGetResult = APIFunc.FilesGet(FilesGetRequest);
+                // A file of a backup gets its URL from the backup, any other from "files".
+                FilesGetResultModel filesGetResult = FilesGetRequest is FilesBackupRequestModel filesBackupRequest ? APIFunc.GetBackupFiles(filesBackupRequest) : APIFunc.FilesGet(FilesGetRequest);
                 if (filesGetResult != null && filesGetResult.access_status != null)
                 {
                     if (filesGetResult.access_status.success)
