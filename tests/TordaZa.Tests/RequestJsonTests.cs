@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.Runtime.Serialization;
+using Newtonsoft.Json.Linq;
+using TordaZa.Model.Parameters;
+using TordaZa.Utils;
+using Xunit;
+
+namespace TordaZa.Tests
+{
+    /// <summary>
+    /// The request JSON that CommonResultFunc sends (JsonUtil.Object2JsonString of the model).
+    /// The parameter models' constructor copies LocalSetting.CommonInfo, and LocalSetting needs
+    /// WPF to load, so they are made as that constructor leaves them without CommonInfo.
+    /// </summary>
+    public class RequestJsonTests
+    {
+        private static T WithoutCommonInfo<T>()
+        {
+#pragma warning disable SYSLIB0050
+            return (T)FormatterServices.GetUninitializedObject(typeof(T));
+#pragma warning restore SYSLIB0050
+        }
+
+        [Fact]
+        public void CreateFolderRequest_WrapsItsFieldsInParameters()
+        {
+            FoldersParameters parameters = WithoutCommonInfo<FoldersParameters>();
+            parameters.target = "home";
+            parameters.path_num = new[] { "0", "12" };
+            parameters.path_name = "/docs/";
+            parameters.name = "new";
+            parameters.upload_create_flag = true;
+
+            JObject json = JObject.Parse(JsonUtil.Object2JsonString(new FoldersRequestModel { parameters = parameters }));
+
+            JToken sent = json["parameters"];
+            Assert.Equal("home", (string)sent["target"]);
+            Assert.Equal(new[] { "0", "12" }, sent["path_num"].ToObject<string[]>());
+            Assert.Equal("/docs/", (string)sent["path_name"]);
+            Assert.Equal("new", (string)sent["name"]);
+            Assert.True((bool)sent["upload_create_flag"]);
+        }
+
+        [Fact]
+        public void FileListRequest_SendsPagingAndSortAtTopLevel()
+        {
+            FilelistRequestModel request = WithoutCommonInfo<FilelistRequestModel>();
+            request.target = "home";
+            request.object_num = "12";
+            request.branch = "recycle";
+            request.need_thumbnail = true;
+            request.rows = 80;
+            request.page = 2;
+            request.sidx = "delete_time";
+            request.sord = "desc";
+
+            JObject json = JObject.Parse(JsonUtil.Object2JsonString(request));
+
+            Assert.Null(json["parameters"]);
+            Assert.Equal("12", (string)json["object_num"]);
+            Assert.Equal("recycle", (string)json["branch"]);
+            Assert.True((bool)json["need_thumbnail"]);
+            Assert.Equal(80, (int)json["rows"]);
+            Assert.Equal(2, (int)json["page"]);
+            Assert.Equal("delete_time", (string)json["sidx"]);
+            Assert.Equal("desc", (string)json["sord"]);
+        }
+
+        [Fact]
+        public void PlainValues_AreSentAsText()
+        {
+            Assert.Equal("abc", JsonUtil.Object2JsonString("abc"));
+            Assert.Equal("42", JsonUtil.Object2JsonString(42));
+            Assert.Null(JsonUtil.Object2JsonString(null));
+            Assert.Equal("{\"at\":\"2024-03-05 13:07:09\"}", JsonUtil.Object2JsonString(new { at = new DateTime(2024, 3, 5, 13, 7, 9) }));
+        }
+
+        [Fact]
+        public void DataSet_IsWrittenTablePerTable()
+        {
+            DataTable table = new DataTable("tb_config");
+            table.Columns.Add("config_key");
+            table.Rows.Add("Language");
+            DataSet set = new DataSet();
+            set.Tables.Add(table);
+
+            Assert.Equal("[{\"TableName\":\"tb_config\",\"Count\":1,\"Column\":[\"config_key\"],\"DataTable\":[{\"config_key\":\"Language\"}]}]",
+                JsonUtil.Object2JsonString(set));
+        }
+    }
+}
