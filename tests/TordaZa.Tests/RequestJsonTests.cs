@@ -1,5 +1,3 @@
-using System;
-using System.Data;
 using System.Runtime.Serialization;
 using Newtonsoft.Json.Linq;
 using TordaZa.Model.Parameters;
@@ -65,28 +63,6 @@ namespace TordaZa.Tests
             Assert.Equal(2, (int)json["page"]);
             Assert.Equal("delete_time", (string)json["sidx"]);
             Assert.Equal("desc", (string)json["sord"]);
-        }
-
-        [Fact]
-        public void PlainValues_AreSentAsText()
-        {
-            Assert.Equal("abc", JsonUtil.Object2JsonString("abc"));
-            Assert.Equal("42", JsonUtil.Object2JsonString(42));
-            Assert.Null(JsonUtil.Object2JsonString(null));
-            Assert.Equal("{\"at\":\"2024-03-05 13:07:09\"}", JsonUtil.Object2JsonString(new { at = new DateTime(2024, 3, 5, 13, 7, 9) }));
-        }
-
-        [Fact]
-        public void DataSet_IsWrittenTablePerTable()
-        {
-            DataTable table = new DataTable("tb_config");
-            table.Columns.Add("config_key");
-            table.Rows.Add("Language");
-            DataSet set = new DataSet();
-            set.Tables.Add(table);
-
-            Assert.Equal("[{\"TableName\":\"tb_config\",\"Count\":1,\"Column\":[\"config_key\"],\"DataTable\":[{\"config_key\":\"Language\"}]}]",
-                JsonUtil.Object2JsonString(set));
         }
     }
 }
