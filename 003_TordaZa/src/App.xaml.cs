@@ -494,35 +494,35 @@ namespace TordaZa
                 if (configDt != null && configDt.Rows.Count > 0)
                 {
                     LocalSetting.AppLanguage = configDt.Rows[0]["config_value"].ToString();
-                    // Only "en" reorders dictionaries. Any other stored value keeps the default
-                    // dictionary order.
-                    if (LanguageEnum.en.ToString() == configDt.Rows[0]["config_value"].ToString())
-                    {
-                        string source = "pack://application:,,,/Style/Lang/EnLangDict.xaml";
-                        var dictionaryCount = Current.Resources.MergedDictionaries.Count;
-                        for (int i = 0; i < dictionaryCount; i++)
-                        {
-                            var item = Current.Resources.MergedDictionaries[i];
-                            if (item.Source != null && source == item.Source.OriginalString)
-                            {
-                                // Moving the English dictionary to the end of MergedDictionaries
-                                // lets its keys override same-named keys from earlier
-                                // dictionaries, because WPF lookup takes the last merged
-                                // dictionary that defines a key. The loop breaks right after
-                                // Remove/Add, so changing the collection while indexing it is
-                                // harmless.
-                                Current.Resources.MergedDictionaries.Remove(item);
-                                Current.Resources.MergedDictionaries.Add(item);
-                                break;
-                            }
-                        }
-                    }
                 }
                 // This is the same fallback as in InitLocalSetting. It applies when no Language
                 // row exists or its value is empty.
                 if (string.IsNullOrEmpty(LocalSetting.AppLanguage))
                 {
                     LocalSetting.AppLanguage = ("en-US" == Thread.CurrentThread.CurrentCulture.Name) ? LanguageEnum.en.ToString() : LanguageEnum.ja.ToString();
+                }
+                // Only "en" reorders dictionaries, so the dictionary shown agrees with
+                // AppLanguage. Any other value keeps the default dictionary order.
+                if (LanguageEnum.en.ToString() == LocalSetting.AppLanguage)
+                {
+                    string source = "pack://application:,,,/Style/Lang/EnLangDict.xaml";
+                    var dictionaryCount = Current.Resources.MergedDictionaries.Count;
+                    for (int i = 0; i < dictionaryCount; i++)
+                    {
+                        var item = Current.Resources.MergedDictionaries[i];
+                        if (item.Source != null && source == item.Source.OriginalString)
+                        {
+                            // Moving the English dictionary to the end of MergedDictionaries
+                            // lets its keys override same-named keys from earlier
+                            // dictionaries, because WPF lookup takes the last merged
+                            // dictionary that defines a key. The loop breaks right after
+                            // Remove/Add, so changing the collection while indexing it is
+                            // harmless.
+                            Current.Resources.MergedDictionaries.Remove(item);
+                            Current.Resources.MergedDictionaries.Add(item);
+                            break;
+                        }
+                    }
                 }
             }
             catch (Exception ex)

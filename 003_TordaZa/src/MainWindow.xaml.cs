@@ -2515,12 +2515,34 @@ namespace TordaZa
         }
 
         /// <summary>
-        /// 全取消下載暫不做
+        /// 全取消下載
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void Btn_DownloadAllCancel_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                List<DownloadItemModel> downloadItems = FilesDownloadItem.DownloadItemList.ToList();
+                // One confirmation covers all the active entries.
+                if (!CancelDownloadConfirmed(downloadItems))
+                {
+                    return;
+                }
+                foreach (DownloadItemModel downloadItem in downloadItems)
+                {
+                    RemoveDownloadItem(downloadItem);
+                }
+                GC.Collect();
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Error(ex);
+            }
+            finally
+            {
+                LocalSetting.IsWaitingDownload = false;
+            }
         }
 
         /// <summary>
@@ -2535,65 +2557,11 @@ namespace TordaZa
                 DownloadItemModel downloadItem = lv_Download.SelectedItem as DownloadItemModel;
                 if (downloadItem != null)
                 {
-                    // DownloadType 1 entries live in DownloadCacheListDic under
-                    // "ObjectNum|target". Active ones (close or Downloading) need the user's
-                    // confirmation before removal.
-                    if (downloadItem.DownloadType == 1)
+                    if (!CancelDownloadConfirmed(new List<DownloadItemModel>() { downloadItem }))
                     {
-                        if (downloadItem.DownloadTag == DownloadEnum.close || downloadItem.DownloadTag == DownloadEnum.Downloading)
-                        {
-                            string messageTip = LocalSetting.GetLanguageResources("Msg_CancelDownlod");
-                            if (!LocalSetting.MessageBoxCustomShow(this, messageTip, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_Yes"), LocalSetting.GetLanguageResources("Btn_Msg_No")))
-                            {
-                                return;
-                            }
-                        }
-
-                        downloadItem.IsDownloading = false;
-
-                        //將下載中容器拿掉正拿取檔案資訊
-                        if (LocalSetting.DownloadCacheListDic != null && LocalSetting.DownloadCacheListDic.Count > 0)
-                        {
-                            string compareKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target;
-                            if (LocalSetting.DownloadCacheListDic.ContainsKey(compareKey))
-                            {
-                                // The flag is cleared on the dictionary's entry as well as on the
-                                // selected list item before the entry is removed.
-                                LocalSetting.DownloadCacheListDic[compareKey].IsDownloading = false;
-                                LocalSetting.DownloadCacheListDic.Remove(compareKey);
-                            }
-                        }
+                        return;
                     }
-                    else if(downloadItem.DownloadType != 3)
-                    {
-                        // Types other than 1 and 3 are looked up in DownloadOrderedDict under
-                        // "ObjectNum|target|Version|FileDownloadPath". Type 3 is only taken off
-                        // the displayed list.
-                        downloadItem.IsDownloading = false;
-
-                        // The queue is paused while its entry is removed. The finally block resets
-                        // IsWaitingDownload to false whichever branch ran.
-                        LocalSetting.IsWaitingDownload = true;//暫停下載佇列
-
-                        //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
-                        string keyVname = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
-                            + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
-                        if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(keyVname))
-                        {
-                            ((DownloadItemModel)LocalSetting.DownloadOrderedDict[keyVname]).IsDownloading = false;
-                            LocalSetting.DownloadOrderedDict.Remove(keyVname);
-                        }
-
-                        //刪除中途未完成檔案
-                        if (downloadItem.DownloadType == 2)
-                        {
-                            // For type 2 the partial file FileName + ".tmp" inside
-                            // FileDownloadPath is deleted as well.
-                            CommonUtils.DeleteFile(Path.Combine(downloadItem.FileDownloadPath, downloadItem.FileName + ".tmp"));
-                        }
-                    }
-
-                    FilesDownloadItem.DownloadItemList.Remove(downloadItem);
+                    RemoveDownloadItem(downloadItem);
                 }
                 GC.Collect();
             }
@@ -2605,6 +2573,89 @@ namespace TordaZa
             {
                 LocalSetting.IsWaitingDownload = false;
             }
+        }
+
+        /// <summary>
+        /// 下載移除前確認：DownloadType 1 entries that are active (close or Downloading) need the
+        /// user's confirmation before removal; the others are removed without asking.
+        /// </summary>
+        /// <param name="downloadItems">移除對象</param>
+        /// <returns>移除可否</returns>
+        private bool CancelDownloadConfirmed(List<DownloadItemModel> downloadItems)
+        {
+            if (downloadItems.Any(downloadItem => downloadItem.DownloadType == 1
+                && (downloadItem.DownloadTag == DownloadEnum.close || downloadItem.DownloadTag == DownloadEnum.Downloading)))
+            {
+                string messageTip = LocalSetting.GetLanguageResources("Msg_CancelDownlod");
+                return LocalSetting.MessageBoxCustomShow(this, messageTip, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_Yes"), LocalSetting.GetLanguageResources("Btn_Msg_No"));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 下載項目移除：停止下載，自下載容器與一覽拿掉
+        /// </summary>
+        /// <param name="downloadItem">移除對象</param>
+        private void RemoveDownloadItem(DownloadItemModel downloadItem)
+        {
+            // DownloadType 1 entries live in DownloadCacheListDic under "ObjectNum|target".
+            if (downloadItem.DownloadType == 1)
+            {
+                downloadItem.IsDownloading = false;
+
+                //將下載中容器拿掉正拿取檔案資訊
+                if (LocalSetting.DownloadCacheListDic != null && LocalSetting.DownloadCacheListDic.Count > 0)
+                {
+                    string compareKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target;
+                    if (LocalSetting.DownloadCacheListDic.ContainsKey(compareKey))
+                    {
+                        // The flag is cleared on the dictionary's entry as well as on the
+                        // selected list item before the entry is removed.
+                        LocalSetting.DownloadCacheListDic[compareKey].IsDownloading = false;
+                        LocalSetting.DownloadCacheListDic.Remove(compareKey);
+                    }
+                }
+            }
+            else if(downloadItem.DownloadType != 3)
+            {
+                // Types other than 1 and 3 are looked up in DownloadOrderedDict under
+                // "ObjectNum|target|Version|FileDownloadPath". Type 3 is only taken off
+                // the displayed list.
+                downloadItem.IsDownloading = false;
+
+                // The queue is paused while its entry is removed. The caller's finally block resets
+                // IsWaitingDownload to false whichever branch ran.
+                LocalSetting.IsWaitingDownload = true;//暫停下載佇列
+
+                //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
+                string keyVname = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
+                    + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
+                if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(keyVname))
+                {
+                    ((DownloadItemModel)LocalSetting.DownloadOrderedDict[keyVname]).IsDownloading = false;
+                    LocalSetting.DownloadOrderedDict.Remove(keyVname);
+                }
+
+                //刪除中途未完成檔案
+                if (downloadItem.DownloadType == 2)
+                {
+                    // For type 2 the partial file FileName + ".tmp" inside
+                    // FileDownloadPath is deleted as well.
+                    CommonUtils.DeleteFile(Path.Combine(downloadItem.FileDownloadPath, downloadItem.FileName + ".tmp"));
+                }
+            }
+
+            FilesDownloadItem.DownloadItemList.Remove(downloadItem);
+            ShowDownloadProgress();
+        }
+
+        /// <summary>
+        /// 全體下載進度顯示
+        /// </summary>
+        private void ShowDownloadProgress()
+        {
+            pbar_DownloadAll.Value = FilesDownloadItem.DownloadProgress;
+            txb_AllPercent.Text = pbar_DownloadAll.Value + "%";
         }
 
         /// <summary>
@@ -2640,6 +2691,7 @@ namespace TordaZa
         {
             try
             {
+                ShowDownloadProgress();
                 // A row's bar gets its first value while Refresh rebuilds the rows, before it is
                 // loaded; refreshing again then would never end.
                 if (!((FrameworkElement)sender).IsLoaded)

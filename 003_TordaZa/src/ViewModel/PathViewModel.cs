@@ -9,7 +9,7 @@ namespace TordaZa.ViewModel
     public class PathViewModel
     {
         public FilePath PathData { get; set; }
-        public FilePath ParentPathData { get; set; }
+        public FilePath ParentPathData { get; set; } = new FilePath();
         public string ObjectNum { get; set; }
         public string ObjectName { get; set; }
         public string Target { get; set; }

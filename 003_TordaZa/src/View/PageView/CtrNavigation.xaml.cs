@@ -124,6 +124,22 @@ namespace TordaZa.View.PageView
         }
 
         /// <summary>
+        /// 检索类型选择事件：选中的单选按钮的 Tag 即为检索类型
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Rbtn_SearchType_Checked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                _commandModel.SearchType = (SearchTypeEnum)((RadioButton)sender).Tag;
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
         /// 检索文本框回车事件
         /// </summary>
         /// <param name="sender"></param>

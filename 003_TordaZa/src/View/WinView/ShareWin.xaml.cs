@@ -85,8 +85,8 @@ namespace TordaZa.View.WinView
             {
                 grid_Main.IsEnabled = false;
 
-                // The checked users go as one comma-separated string of user numbers, the same
-                // way ShareDelete sends several object numbers in its single object_num.
+                // share_to_user_num names one recipient, so each checked user gets a "share"
+                // POST of his own; the first failure's message is the one shown.
                 FileShareRequestModel fileShareRequest = new FileShareRequestModel()
                 {
                     parameters = new FileShareParameters()
@@ -97,35 +97,41 @@ namespace TordaZa.View.WinView
                         path_name = _pathView.ParentPathData?.path_name,
                         object_num = _objectNum,
                         object_name = _pathView.ObjectName,
-                        share_to_user_num = string.Join(",", _userList.Where(user => user.share_flag).Select(user => user.user_num)),
                         operation_origin = _scope,
                         share_push_flag = true == chk_SharePush.IsChecked ? 1 : 0
                     }
                 };
 
-                ResultAccessStatus result = await Task.Factory.StartNew(() =>
+                bool saved = true;
+                foreach (ContentList user in _userList.Where(user => user.share_flag).ToList())
                 {
-                    return APIFunc.ShareOperation(fileShareRequest);
-                });
-
-                if (result != null && result.access_status != null)
-                {
-                    if (result.access_status.success)
+                    fileShareRequest.parameters.share_to_user_num = user.user_num.ToString();
+                    ResultAccessStatus result = await Task.Factory.StartNew(() =>
                     {
-                        _dilogResult = LocalSetting.GetLanguageResources("Msg_Saved");
-                        this.DialogResult = true;
+                        return APIFunc.ShareOperation(fileShareRequest);
+                    });
+
+                    if (!saved)
+                    {
+                        continue;
                     }
-                    else
+                    if (result == null || result.access_status == null)
+                    {
+                        _dilogResult = LocalSetting.GetLanguageResources("Msg_NetworkUnConnected");
+                        saved = false;
+                    }
+                    else if (!result.access_status.success)
                     {
                         _dilogResult = string.IsNullOrWhiteSpace(result.access_status.message) ? "" : result.access_status.message;
-                        this.DialogResult = false;
+                        saved = false;
                     }
                 }
-                else
+
+                if (saved)
                 {
-                    _dilogResult = LocalSetting.GetLanguageResources("Msg_NetworkUnConnected");
-                    this.DialogResult = false;
+                    _dilogResult = LocalSetting.GetLanguageResources("Msg_Saved");
                 }
+                this.DialogResult = saved;
             }
             catch (Exception ex)
             {
