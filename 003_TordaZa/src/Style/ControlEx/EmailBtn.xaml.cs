@@ -29,5 +29,15 @@ namespace TordaZa.Style.ControlEx
 			this.DataContext = _emailCommand;
 		}
 
+		/// <summary>
+		/// 削除ボタン：呼び出し元が設定した EmailCommand にこのアドレスを渡す
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		private void Btn_Delete_Click(object sender, RoutedEventArgs e)
+		{
+			_emailCommand.EmailCommand?.Execute(_emailCommand.Email);
+		}
+
 	}
 }
