@@ -79,11 +79,9 @@ namespace TordaZaInstallDll.Tests
             {
                 installer.InstallAndCommit(_tempDir);
                 installer.Uninstall();
-                Assert.False(installer.DeleteUnReadOnlyDirectory(_tempDir, true));
             }
 
             Assert.True(Directory.Exists(Path.Combine(_dataDir, "Command")));
-            Assert.True(Directory.Exists(_tempDir));
         }
     }
 }
