@@ -2521,28 +2521,7 @@ namespace TordaZa
         /// <param name="e"></param>
         private void Btn_DownloadAllCancel_Click(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                List<DownloadItemModel> downloadItems = FilesDownloadItem.DownloadItemList.ToList();
-                // One confirmation covers all the active entries.
-                if (!CancelDownloadConfirmed(downloadItems))
-                {
-                    return;
-                }
-                foreach (DownloadItemModel downloadItem in downloadItems)
-                {
-                    RemoveDownloadItem(downloadItem);
-                }
-                GC.Collect();
-            }
-            catch (Exception ex)
-            {
-                LogUtil.Error(ex);
-            }
-            finally
-            {
-                LocalSetting.IsWaitingDownload = false;
-            }
+            RemoveDownloadItems(FilesDownloadItem.DownloadItemList.ToList());
         }
 
         /// <summary>
@@ -2552,17 +2531,85 @@ namespace TordaZa
         /// <param name="e"></param>
         private void Btn_DownloadDelete_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            DownloadItemModel downloadItem = lv_Download.SelectedItem as DownloadItemModel;
+            if (downloadItem != null)
+            {
+                RemoveDownloadItems(new List<DownloadItemModel>() { downloadItem });
+            }
+        }
+
+        /// <summary>
+        /// 下載項目移除：停止下載，自下載容器與一覽拿掉
+        /// </summary>
+        /// <param name="downloadItems">移除對象</param>
+        private void RemoveDownloadItems(List<DownloadItemModel> downloadItems)
+        {
             try
             {
-                DownloadItemModel downloadItem = lv_Download.SelectedItem as DownloadItemModel;
-                if (downloadItem != null)
+                // Active DownloadType 1 entries (close or Downloading) need the user's
+                // confirmation before removal, asked once for all of them.
+                if (downloadItems.Any(downloadItem => downloadItem.DownloadType == 1
+                    && (downloadItem.DownloadTag == DownloadEnum.close || downloadItem.DownloadTag == DownloadEnum.Downloading)))
                 {
-                    if (!CancelDownloadConfirmed(new List<DownloadItemModel>() { downloadItem }))
+                    string messageTip = LocalSetting.GetLanguageResources("Msg_CancelDownlod");
+                    if (!LocalSetting.MessageBoxCustomShow(this, messageTip, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_Yes"), LocalSetting.GetLanguageResources("Btn_Msg_No")))
                     {
                         return;
                     }
-                    RemoveDownloadItem(downloadItem);
                 }
+
+                foreach (DownloadItemModel downloadItem in downloadItems)
+                {
+                    // DownloadType 1 entries live in DownloadCacheListDic under "ObjectNum|target".
+                    if (downloadItem.DownloadType == 1)
+                    {
+                        downloadItem.IsDownloading = false;
+
+                        //將下載中容器拿掉正拿取檔案資訊
+                        if (LocalSetting.DownloadCacheListDic != null && LocalSetting.DownloadCacheListDic.Count > 0)
+                        {
+                            string compareKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target;
+                            if (LocalSetting.DownloadCacheListDic.ContainsKey(compareKey))
+                            {
+                                // The flag is cleared on the dictionary's entry as well as on the
+                                // selected list item before the entry is removed.
+                                LocalSetting.DownloadCacheListDic[compareKey].IsDownloading = false;
+                                LocalSetting.DownloadCacheListDic.Remove(compareKey);
+                            }
+                        }
+                    }
+                    else if(downloadItem.DownloadType != 3)
+                    {
+                        // Types other than 1 and 3 are looked up in DownloadOrderedDict under
+                        // "ObjectNum|target|Version|FileDownloadPath". Type 3 is only taken off
+                        // the displayed list.
+                        downloadItem.IsDownloading = false;
+
+                        // The queue is paused while its entry is removed. The finally block resets
+                        // IsWaitingDownload to false whichever branch ran.
+                        LocalSetting.IsWaitingDownload = true;//暫停下載佇列
+
+                        //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
+                        string keyVname = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
+                            + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
+                        if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(keyVname))
+                        {
+                            ((DownloadItemModel)LocalSetting.DownloadOrderedDict[keyVname]).IsDownloading = false;
+                            LocalSetting.DownloadOrderedDict.Remove(keyVname);
+                        }
+
+                        //刪除中途未完成檔案
+                        if (downloadItem.DownloadType == 2)
+                        {
+                            // For type 2 the partial file FileName + ".tmp" inside
+                            // FileDownloadPath is deleted as well.
+                            CommonUtils.DeleteFile(Path.Combine(downloadItem.FileDownloadPath, downloadItem.FileName + ".tmp"));
+                        }
+                    }
+
+                    FilesDownloadItem.DownloadItemList.Remove(downloadItem);
+                }
+                ShowDownloadProgress();
                 GC.Collect();
             }
             catch (Exception ex)
@@ -2573,80 +2620,6 @@ namespace TordaZa
             {
                 LocalSetting.IsWaitingDownload = false;
             }
-        }
-
-        /// <summary>
-        /// 下載移除前確認：DownloadType 1 entries that are active (close or Downloading) need the
-        /// user's confirmation before removal; the others are removed without asking.
-        /// </summary>
-        /// <param name="downloadItems">移除對象</param>
-        /// <returns>移除可否</returns>
-        private bool CancelDownloadConfirmed(List<DownloadItemModel> downloadItems)
-        {
-            if (downloadItems.Any(downloadItem => downloadItem.DownloadType == 1
-                && (downloadItem.DownloadTag == DownloadEnum.close || downloadItem.DownloadTag == DownloadEnum.Downloading)))
-            {
-                string messageTip = LocalSetting.GetLanguageResources("Msg_CancelDownlod");
-                return LocalSetting.MessageBoxCustomShow(this, messageTip, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_Yes"), LocalSetting.GetLanguageResources("Btn_Msg_No"));
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// 下載項目移除：停止下載，自下載容器與一覽拿掉
-        /// </summary>
-        /// <param name="downloadItem">移除對象</param>
-        private void RemoveDownloadItem(DownloadItemModel downloadItem)
-        {
-            // DownloadType 1 entries live in DownloadCacheListDic under "ObjectNum|target".
-            if (downloadItem.DownloadType == 1)
-            {
-                downloadItem.IsDownloading = false;
-
-                //將下載中容器拿掉正拿取檔案資訊
-                if (LocalSetting.DownloadCacheListDic != null && LocalSetting.DownloadCacheListDic.Count > 0)
-                {
-                    string compareKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target;
-                    if (LocalSetting.DownloadCacheListDic.ContainsKey(compareKey))
-                    {
-                        // The flag is cleared on the dictionary's entry as well as on the
-                        // selected list item before the entry is removed.
-                        LocalSetting.DownloadCacheListDic[compareKey].IsDownloading = false;
-                        LocalSetting.DownloadCacheListDic.Remove(compareKey);
-                    }
-                }
-            }
-            else if(downloadItem.DownloadType != 3)
-            {
-                // Types other than 1 and 3 are looked up in DownloadOrderedDict under
-                // "ObjectNum|target|Version|FileDownloadPath". Type 3 is only taken off
-                // the displayed list.
-                downloadItem.IsDownloading = false;
-
-                // The queue is paused while its entry is removed. The caller's finally block resets
-                // IsWaitingDownload to false whichever branch ran.
-                LocalSetting.IsWaitingDownload = true;//暫停下載佇列
-
-                //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
-                string keyVname = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
-                    + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
-                if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(keyVname))
-                {
-                    ((DownloadItemModel)LocalSetting.DownloadOrderedDict[keyVname]).IsDownloading = false;
-                    LocalSetting.DownloadOrderedDict.Remove(keyVname);
-                }
-
-                //刪除中途未完成檔案
-                if (downloadItem.DownloadType == 2)
-                {
-                    // For type 2 the partial file FileName + ".tmp" inside
-                    // FileDownloadPath is deleted as well.
-                    CommonUtils.DeleteFile(Path.Combine(downloadItem.FileDownloadPath, downloadItem.FileName + ".tmp"));
-                }
-            }
-
-            FilesDownloadItem.DownloadItemList.Remove(downloadItem);
-            ShowDownloadProgress();
         }
 
         /// <summary>
