@@ -88,6 +88,8 @@ namespace TordaZaInstallDll
                     try
                     {
                         UnicodeEncoding encoding = new UnicodeEncoding();
+                        byte[] preamble = encoding.GetPreamble();
+                        fws.Write(preamble, 0, preamble.Length);
                         byte[] vbsbyte = encoding.GetBytes(vbsContent);
                         fws.Write(vbsbyte, 0, vbsbyte.Length);
                         fws.Flush();

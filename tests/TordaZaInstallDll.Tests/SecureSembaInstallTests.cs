@@ -46,7 +46,10 @@ namespace TordaZaInstallDll.Tests
 
             Assert.True(Directory.Exists(Path.Combine(_dataDir, "Command")));
             string script = Directory.GetFiles(Path.GetTempPath(), "SSE_*.vbs").Except(_scriptsBefore).Single();
-            string text = Encoding.Unicode.GetString(File.ReadAllBytes(script));
+            byte[] bytes = File.ReadAllBytes(script);
+            // The script host reads a .vbs file as UTF-16 only when it starts with the byte-order mark.
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, bytes.Take(2).ToArray());
+            string text = Encoding.Unicode.GetString(bytes);
             Assert.Contains("oShellLink.TargetPath = \"" + Path.Combine(target, "TordaZa.exe") + "\"", text);
             Assert.Contains("oShellLink.WorkingDirectory = \"" + target + "\"", text);
         }
