@@ -369,7 +369,7 @@ namespace TordaZa
                         SQLiteUtil.ExecuteNonQuery(item.Value.ToString(), new List<DbParameterEn>());
                     }
                     //添加Mail地址等的逻辑
-                    if (SQLiteUtil.ExistsColumn("tb_user", "user_mail_address"))
+                    if (!SQLiteUtil.ExistsColumn("tb_user", "user_mail_address"))
                     {
                         sql = @"
                         ALTER TABLE tb_user ADD [user_mail_address] VARCHAR(64) COLLATE NOCASE
@@ -377,7 +377,7 @@ namespace TordaZa
                         keyValuePairs.Add("tb_user_user_mail_address", sql);
                         SQLiteUtil.ExecuteNonQuery(sql, new List<DbParameterEn>());
                     }
-                    if (SQLiteUtil.ExistsColumn("tb_user", "login_name_show"))
+                    if (!SQLiteUtil.ExistsColumn("tb_user", "login_name_show"))
                     {
                         sql = @"
                         ALTER TABLE tb_user ADD [login_name_show] VARCHAR(64)
