@@ -641,10 +641,10 @@ namespace TordaZa
             Matrix matrix = source.CompositionTarget.TransformFromDevice;
 
             RECT workingArea = monitorInfo.rcWork;
-            // rcWork is the monitor area without the taskbar, in device pixels, and
-            // TransformFromDevice scales it to WPF units. Example: a 1920×1040 work area at 150 %
-            // scaling maps to 1280×693.33, stored as 1280×693 after the int cast.
-            Point mappedMaxSize = matrix.Transform(new Point(workingArea.Right - workingArea.Left, workingArea.Bottom - workingArea.Top));
+            // rcWork is the monitor area without the taskbar, in device pixels, and is kept in
+            // device pixels because MINMAXINFO expects them. Example: a 1920×1040 work area at
+            // 150 % scaling is stored as 1920×1040.
+            Point mappedMaxSize = new Point(workingArea.Right - workingArea.Left, workingArea.Bottom - workingArea.Top);
 
             Point mappedMinSize = matrix.Transform(new Point(MinWidth, MinHeight));
 
@@ -2077,7 +2077,7 @@ namespace TordaZa
 
                 ResultAccessStatus resultModel = await Task.Factory.StartNew(() =>
                 {
-                    return APIFunc.ResetPassword(txt_PsdInput.Password, txt_PsdReInput.Password);
+                    return APIFunc.ResetPassword(inputPassword, reInputPassword);
                 });
 
                 if (resultModel != null && resultModel.access_status != null)
