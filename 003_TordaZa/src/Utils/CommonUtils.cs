@@ -199,7 +199,7 @@ namespace TordaZa.Utils
                         list.Add((T)child);
                     }
                 }
-                list.AddRange(GetChildObjects<T>(child, ""));
+                list.AddRange(GetChildObjects<T>(child, name));
             }
             return list;
         }
@@ -747,6 +747,7 @@ namespace TordaZa.Utils
                 return false;
             }
             bool isSuccess = false;
+            bool allCopied = true;
             try
             {
                 SourcePath = SourcePath.EndsWith(@"\") ? SourcePath : SourcePath + @"\";
@@ -773,11 +774,11 @@ namespace TordaZa.Utils
                         var drinfo = new DirectoryInfo(drs);
                         if (!CopyDirectory(drs, DestinationPath + drinfo.Name, overwriteexisting))
                         {
-                            isSuccess = false;
+                            allCopied = false;
                         }
                     }
                 }
-                isSuccess = true;
+                isSuccess = allCopied;
             }
             catch (Exception ex)
             {
