@@ -19,7 +19,7 @@ namespace TordaZa.Utils
     public struct SHFILEINFO
     {
         public IntPtr hIcon;
-        public IntPtr iIcon;
+        public int iIcon;
         public uint dwAttributes;
         /// <summary>
         /// The 260 and 80 buffer sizes must stay as they are so that the struct matches the native
