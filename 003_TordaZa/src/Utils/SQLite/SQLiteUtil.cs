@@ -351,7 +351,7 @@ namespace TordaZa.Utils.SQLite
                 };
 
                 DataTable dt = db.Query(strSql.ToString(), parameters);
-                if (dt != null && dt.Rows.Count == 0)
+                if (dt != null && dt.Rows.Count > 0)
                 {
                     result = true;
                 }
