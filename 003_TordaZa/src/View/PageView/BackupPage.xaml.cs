@@ -114,7 +114,7 @@ namespace TordaZa.View.PageView
                 _searchCondition.PageRowNum = LocalSetting.PageNum;
                 _searchCondition.CurrentPageNo = 1;
                 //目录排序初始状态设定
-                _searchCondition.SortKey = _pathView?.Branch == FileScopeEnum.recycle.ToString() ? "delete_time" : "update_time";
+                _searchCondition.SortKey = _pathViewNode?.Branch == FileScopeEnum.recycle.ToString() ? "delete_time" : "update_time";
                 _searchCondition.SortType = "desc";
                 //初始化双向链表
                 _curPathNode = new DoublyLinkedListPathNode
