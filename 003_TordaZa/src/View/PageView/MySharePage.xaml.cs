@@ -311,6 +311,12 @@ namespace TordaZa.View.PageView
                     return APIFunc.GetShareList(this._shareListCondition);
                 });
 
+                // A newer load owns the view, so this reply leaves both lists untouched.
+                if (this._refreshTicks != tagShow)
+                {
+                    return;
+                }
+
                 // Both lists are emptied here, before the result is examined.
                 _shareListData.Clear();
                 _fileListData.Clear();
@@ -328,7 +334,7 @@ namespace TordaZa.View.PageView
                 if (shareListResult != null && shareListResult.access_status != null)
                 {
                     // Another load has started since this one began, so this result is dropped and
-                    // the newer load owns the view. The two lists have already been emptied above.
+                    // the newer load owns the view.
                     if (this._refreshTicks != tagShow)
                     {
                         return;
