@@ -1621,7 +1621,7 @@ namespace TordaZa.View.PageView
                                 OfflineFileInfoModel offlineFileInfoChild = SQLiteUtil.GetOfflineFileInfoModel(dr);
                                 //言った通り、フィルダ番号が変わります
                                 offlineFileInfoChild.parent_key = parentKeyNew;
-                                offlineFileInfoChild.local_path_num = offlineFileInfo.local_path_num + "," + offlineFileInfo.key_file.ToString();
+                                offlineFileInfoChild.local_path_num = offlineFileInfo.local_path_num + "," + parentKeyNew.ToString();
                                 // The child path name is the copied folder's path plus its name,
                                 // e.g. "/X/" + "B" gives "/X/B/".
                                 offlineFileInfoChild.local_path_name = offlineFileInfo.local_path_name + offlineFileInfo.local_name + "/";
