@@ -4889,21 +4889,22 @@ namespace TordaZa.View.PageView
                     {
                         // Only a one-entry path is passed through GetPathData. That is the case
                         // where a folder listed at the top level may sit under another parent.
+                        FilePath filePathDir = filePathOnline;
                         if (filePathOnline.path_num != null && filePathOnline.path_num.Length == 1)
                         {
-                            filePathOnline = this.GetPathData(filePath, filePathOnline.path_num[0], item.type, item.parent_object_num);
+                            filePathDir = this.GetPathData(filePath, filePathOnline.path_num[0], item.type, item.parent_object_num);
                         }
                         FilelistRequestModel filelistRequest = new FilelistRequestModel()
                         {
                             target = this._target,
-                            path_num = filePathOnline.path_num,
-                            path_name = filePathOnline.path_name,
+                            path_num = filePathDir.path_num,
+                            path_name = filePathDir.path_name,
                             object_num = item.object_num,
                             object_name = item.name,
                             branch = FileScopeEnum.home.ToString(),
                             need_thumbnail = true,
-                            show_path_num = filePathOnline.path_num,
-                            show_path_name = filePathOnline.path_name,
+                            show_path_num = filePathDir.path_num,
+                            show_path_name = filePathDir.path_name,
                             rows = 0
                         };
                         FilelistResultModel filelistResult = APIFunc.GetFilelist(filelistRequest);
