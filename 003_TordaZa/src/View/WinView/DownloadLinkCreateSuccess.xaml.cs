@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -143,10 +144,20 @@ namespace TordaZa.View.WinView
                     DisableECI = true, CharacterSet = "UTF-8", Width = width, Height = height, Margin = 0
                 };
                 var writer = new BarcodeWriter {Format = BarcodeFormat.QR_CODE, Options = options};
-                var hbitmap = writer.Write(content).GetHbitmap();
-                var imageSource = Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty,
-                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                return imageSource;
+                using (var bitmap = writer.Write(content))
+                {
+                    var hbitmap = bitmap.GetHbitmap();
+                    try
+                    {
+                        var imageSource = Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty,
+                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        return imageSource;
+                    }
+                    finally
+                    {
+                        DeleteObject(hbitmap);
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -156,5 +167,8 @@ namespace TordaZa.View.WinView
             // On failure the image source stays null and no code is shown.
             return null;
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
@@ -51,8 +52,13 @@ namespace TordaZa.View.WinView
             // The GDI bitmap from ZXing is turned into a WPF BitmapSource through an HBITMAP.
             var hBitmap = bitmap.GetHbitmap();
             var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            bitmap.Dispose();
             return bitmapSource;
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         private void btn_Close_Click(object sender, RoutedEventArgs e)
         {
