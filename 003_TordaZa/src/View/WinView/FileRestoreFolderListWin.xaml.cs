@@ -197,12 +197,16 @@ namespace TordaZa.View.WinView
                 TreeViewItem parentItem = e.OriginalSource as TreeViewItem;
                 if (parentItem.DataContext != null)
                 {
-                    // Clearing first removes the dummy child. Every expand reloads from the
-                    // server, so collapsing and expanding again requests the list once more.
-                    parentItem.Items.Clear();
                     FolderListContent folderContent = (parentItem.DataContext) as FolderListContent;
                     FileFolderListResultModel listReturn = APIFunc.GetFolderList(_target, folderContent.object_num, _target, FolderListAccessTypeEnum.All);
-                    if (listReturn.filelist.content.Count > 0)
+                    if (listReturn == null || !listReturn.access_status.success)
+                    {
+                        return;
+                    }
+                    // Clearing removes the dummy child once the list has loaded. Every expand reloads
+                    // from the server, so collapsing and expanding again requests the list once more.
+                    parentItem.Items.Clear();
+                    if (listReturn.filelist != null && listReturn.filelist.content != null && listReturn.filelist.content.Count > 0)
                     {
                         foreach (FolderListContent cont in listReturn.filelist.content)
                         {
