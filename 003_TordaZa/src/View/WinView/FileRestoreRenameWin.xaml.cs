@@ -46,8 +46,8 @@ namespace TordaZa.View.WinView
                 this.txt_NewFileName.Text = content.only_name + "_" + FindResource("Btn_Copy").ToString();
             }
             // Files show "." plus the extension beside the box, and it is appended on confirm, so
-            // the user edits only the base name. Folders get an empty suffix.
-            this.lab_FileExtision.Content = content.type.Equals("file") ? "." + content.extension : "";
+            // the user edits only the base name. Folders and files without an extension get an empty suffix.
+            this.lab_FileExtision.Content = content.type.Equals("file") && !string.IsNullOrEmpty(content.extension) ? "." + content.extension : "";
             this.txt_RenameWrongTip.Text = this.FindResource("Recycle_RenameTip").ToString();
         }
 
