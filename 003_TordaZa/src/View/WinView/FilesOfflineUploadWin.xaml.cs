@@ -504,10 +504,18 @@ namespace TordaZa.View.WinView
                                 {
                                     //上传成功
                                     string name = Path.GetFileName(filesOfflineChanged.FileAttributeServer.full_path);
+                                    var lockedAttribute = filesOfflineChanged.FileAttributeServer;
                                     //根据object_num重写获取文件属性
                                     resGetAttribute = GetFileAttribute(filesOfflineChanged, filesOfflineChanged.FileAttributeServer.path_num, filesOfflineChanged.FileAttributeServer.path_name, name, "");
                                     if ("true" != resGetAttribute)
                                     {
+                                        if (FileScopeEnum.common.ToString().Equals(filesOfflineChanged.scope))
+                                        {
+                                            //解锁
+                                            filesOfflineChanged.FileAttributeServer = lockedAttribute;
+                                            FileLock("unlock", filesOfflineChanged);
+                                            filesOfflineChanged.FileAttributeServer = null;
+                                        }
                                         if ("false" == resGetAttribute)
                                         {
                                             resGetAttribute = LocalSetting.GetLanguageResources("Msg_Error");
