@@ -540,8 +540,8 @@ namespace TordaZa.ViewModel
 
         /// <summary>
         /// Synchronous form of EditSaving that acts only when the server copy changed. It returns
-        /// true once a copy was taken and its upload attempted, even if the upload failed. In that
-        /// case the local edit is deleted.
+        /// true once a copy was taken and its upload attempted, even if the upload failed. The
+        /// local edit is deleted only after the upload succeeded.
         /// </summary>
         public bool EditSaveAsOther(String fullPath)
         {
@@ -571,7 +571,7 @@ namespace TordaZa.ViewModel
                                     _saveTag = 3;
                                     OpenSaveListView();
                                     UploadSaved = UploadSaving(ObjectName, saveFilePathName, backupName);
-                                    if (!UploadSaved)
+                                    if (UploadSaved)
                                     {
                                         CommonUtils.DeleteFile(fullPath);
                                     }
