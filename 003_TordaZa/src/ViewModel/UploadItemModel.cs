@@ -758,9 +758,9 @@ namespace TordaZa.ViewModel
 
                 if (Callback != null && Callback.access_status != null)
                 {
-                    // Only a successful callback on a run not marked failed (6) completes the item
-                    // and fills progress to 100%.
-                    if (Callback.access_status.success && _uploadTag != 0x06)
+                    // Only a successful callback on a run still uploading and not marked failed (6)
+                    // completes the item and fills progress to 100%.
+                    if (Callback.access_status.success && _uploadTag != 0x06 && _isUploading)
                     {
                         _uploadBytes = _totalBytes;
                         _uploadTag = 0x02;
