@@ -52,9 +52,6 @@ namespace TordaZa.Utils
             /// </summary>
             device_request_denied = 40226,
             /// <summary>
-            /// メンテナンス中エラー
-            /// </summary>
-            /// <summary>
             /// 同名のファイルが既にある (restore)
             /// </summary>
             errorconflict = 42204,
@@ -62,6 +59,9 @@ namespace TordaZa.Utils
             /// 元のフォルダがない (restore)
             /// </summary>
             errornotfind = 42210,
+            /// <summary>
+            /// メンテナンス中エラー
+            /// </summary>
             maintenance = 48501,
             /// <summary>
             /// 通信エラー
