@@ -32,8 +32,8 @@ namespace TordaZaInstallDll
                 path = path.Replace("\\\\", "\\");
                 var vbscontent = this.CreateShortcutVBS(path, "TordaZa.exe");
                 string sTempVbs = "SSE_" + DateTime.Now.Ticks.ToString() + ".vbs";
-                string tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TordaZaExplorer", "Command");            
-                this.CreateDirectorySecurity(tempPath);
+                string commandDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TordaZaExplorer", "Command");            
+                this.CreateDirectorySecurity(commandDir);
                 string tempFile = Path.Combine(Path.GetTempPath(), sTempVbs);
                 this.WriteToTemp(vbscontent, tempFile);
                 this.RunVBSProcess(tempFile);               

@@ -17,7 +17,6 @@ namespace Setup
             try
             {
                 // WindowsOSチェック
-                _ = Environment.OSVersion;
                 if (Environment.OSVersion.Version.Major < 10)
                 {
                     InstallErrorMessage();
