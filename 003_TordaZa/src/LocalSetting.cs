@@ -579,7 +579,7 @@ namespace TordaZa
                 size = 0,
                 SizeShow = "",
                 update_time = "",
-                access = 2.ToString(),
+                access = ((int)AccessEnum.ReadWrite).ToString(),
                 extension = "",
                 picture_thumbnail = "",
                 scope = "",
@@ -591,7 +591,7 @@ namespace TordaZa
                 EditNameTag = 0,
                 EditFileName = "",
                 FileLocation = "",
-                change_status = 0.ToString()
+                change_status = ((int)OfflineChangeStatusEnum.None).ToString()
             };
             return offlineFileInfoModel;
         }
@@ -1000,7 +1000,7 @@ namespace TordaZa
                             //获取相关权限，如果是共享文件则都设置为只读
                             int access = TordaZa.ViewModel.FileScopeEnum.share.ToString().Equals(operationOrigin)
                                         && !string.IsNullOrEmpty(fromUserNum)
-                                        || 1.ToString().Equals(fileListContent.lock_status)
+                                        || ((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status)
                                         || 1 == fileListContent.dw_lock
                                         ? (int)AccessEnum.ReadOnly
                                         : fileListContent.access;
@@ -1055,7 +1055,7 @@ namespace TordaZa
                         else
                         {
                             //本地修改之后保存，可编辑则另存为新文件并上传
-                            if (CacheFileListDic[cacheFileName].FileChanged && 2 == CacheFileListDic[cacheFileName].Access)
+                            if (CacheFileListDic[cacheFileName].FileChanged && (int)AccessEnum.ReadWrite == CacheFileListDic[cacheFileName].Access)
                             {
                                 await Task.Factory.StartNew(() => { return CacheFileListDic[cacheFileName].EditSaveAsOther(cacheFile); });
                                 return;
@@ -1150,8 +1150,8 @@ namespace TordaZa
                 {
                     FilesGetRequest = fileGetRequest,
                     ObjectNum = fileListContent.object_num,
-                    Version = "0",
-                    DownloadType = 1,
+                    Version = ((int)CacheFileVersionEnum.current).ToString(),
+                    DownloadType = (int)DownloadTypeEnum.Open,
                     FileDownloadPath = Path.Combine(LocalFileCache, LocalFileCacheDir, target, fileListContent.object_num),
                     FileName = newFileName,
                     FileName_Show = fileListContent.name,
@@ -1205,7 +1205,7 @@ namespace TordaZa
                             //获取相关权限，如果是共享文件则都设置为只读
                             Access = FileScopeEnum.share.ToString().Equals(operationOrigin)
                                         && !string.IsNullOrEmpty(fromUserNum)
-                                        || 1.ToString().Equals(fileListContent.lock_status)
+                                        || ((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status)
                                         || 1 == fileListContent.dw_lock
                                         ? (int)AccessEnum.ReadOnly
                                         : fileListContent.access,
@@ -1332,7 +1332,7 @@ namespace TordaZa
                     var downloadItemOld = (DownloadItemModel)DownloadOrderedDict[objectNumKey];
                     // An entry for this key that is still downloading is kept, and the call
                     // reports success without queuing again.
-                    if (downloadItemOld.IsDownloading || downloadItemOld.DownloadTag == 0)
+                    if (downloadItemOld.IsDownloading || downloadItemOld.DownloadTag == DownloadEnum.Waiting)
                     {
                         return true;
                     }
@@ -1376,8 +1376,8 @@ namespace TordaZa
                     FilesGetRequest = fileGetRequest,
                     OfflineFileInfo = offlineFileInfo,
                     ObjectNum = fileListContent.object_num,
-                    Version = "0",
-                    DownloadType = offlineFileInfo == null ? 0 : 2,
+                    Version = ((int)CacheFileVersionEnum.current).ToString(),
+                    DownloadType = offlineFileInfo == null ? (int)DownloadTypeEnum.Download : (int)DownloadTypeEnum.Offline,
                     FileDownloadPath = string.IsNullOrWhiteSpace(fileDownloadPath) ? Path.Combine(LocalFileCache, LocalFileCacheDir) : fileDownloadPath,
                     FileName = fileNameShow,
                     FileName_Show = fileNameShow,
@@ -1440,9 +1440,9 @@ namespace TordaZa
                                 // Counts the items that are not in progress and inserts the new
                                 // item at that index. For example, 3 items with 1 in progress put
                                 // it at index 2.
-                                int sortDoenLoad = MainWind.FilesDownloadItem.DownloadItemList.Count;
+                                int downloadCount = MainWind.FilesDownloadItem.DownloadItemList.Count;
                                 int downloadNum_Download = 0;
-                                for (int i = 0; i < sortDoenLoad; i++)
+                                for (int i = 0; i < downloadCount; i++)
                                 {
                                     if (MainWind.FilesDownloadItem.DownloadItemList[i].DownloadSort != (int)DownloadSortEnum.InProgress)//下载中排序
                                     {
@@ -1529,9 +1529,9 @@ namespace TordaZa
                         // Must equal the key DownloadFile added the item under. If
                         // FileDownloadPath or Version changed in between, the entry is not found
                         // here and is left in the queue.
-                        string objectNum = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
+                        string objectNumKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
 
-                        if (DownloadOrderedDict != null && DownloadOrderedDict.Count > 0 && DownloadOrderedDict.Contains(objectNum))
+                        if (DownloadOrderedDict != null && DownloadOrderedDict.Count > 0 && DownloadOrderedDict.Contains(objectNumKey))
                         {
                             if (DownloadOrderedDict.Count > 1)
                             {
@@ -1539,7 +1539,7 @@ namespace TordaZa
                                 // this one and moving on.
                                 Thread.Sleep(1000);
                             }
-                            DownloadOrderedDict.Remove(objectNum);
+                            DownloadOrderedDict.Remove(objectNumKey);
                             //数值为0KB/0KB 不会刷新需强制刷新
                             Application.Current.Dispatcher.Invoke(() =>
                             {
@@ -1616,11 +1616,11 @@ namespace TordaZa
                         // Must match the key the item was added under, for example path_num
                         // ["10","20"], target "file" and file "C:\a.txt" give
                         // "10,20|file|C:\a.txt".
-                        string objectNum = string.Join(",", uploadItem.FilesUploadPathView.PathData.path_num) + "|" + uploadItem.FilesAddParam.target + "|" + uploadItem.FileUploadPathName;
+                        string uploadKey = string.Join(",", uploadItem.FilesUploadPathView.PathData.path_num) + "|" + uploadItem.FilesAddParam.target + "|" + uploadItem.FileUploadPathName;
 
-                        if (UploadOrderedDict != null && UploadOrderedDict.Count > 0 && UploadOrderedDict.Contains(objectNum))
+                        if (UploadOrderedDict != null && UploadOrderedDict.Count > 0 && UploadOrderedDict.Contains(uploadKey))
                         {
-                            UploadOrderedDict.Remove(objectNum);
+                            UploadOrderedDict.Remove(uploadKey);
                         }
                     }
                     else

@@ -1222,7 +1222,7 @@ namespace TordaZa.Utils
                 {
                     foreach (ManagementObject mo in searcher.Get())
                     {
-                        serialNum = ((ManagementObject)mo)["SerialNumber"].ToString().Trim();
+                        serialNum = mo["SerialNumber"].ToString().Trim();
                         break;
                     }
                 }

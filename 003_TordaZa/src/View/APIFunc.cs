@@ -728,7 +728,7 @@ namespace TordaZa.View
                     path_num = filePath?.path_num,
                     path_name = filePath?.path_name,
                     name = fileName,
-                    upload_create_flag = (createType == 1) ? true : false
+                    upload_create_flag = (createType == (int)FolderCreateTypeEnum.Upload) ? true : false
                 }
             };
             // "-1" means no version was given; any other value, including "", is put into the
@@ -1517,11 +1517,9 @@ namespace TordaZa.View
             // resultAccess and its access_status must not be null. The conflict and not-found
             // codes are checked before success, so for them only the user's choice in the dialog
             // decides the outcome.
-            int code = (int)ResultCodeEnum.errorconflict;
-            int code2 = (int)ResultCodeEnum.errornotfind;
             bool isOk = false;
 
-            if (resultAccess.access_status.code == code)
+            if (resultAccess.access_status.code == (int)ResultCodeEnum.errorconflict)
             {
                 // The dialogs are modal, so this must run on the UI thread and blocks until the
                 // window closes.
@@ -1534,7 +1532,7 @@ namespace TordaZa.View
                     isOk = true;
                 }
             }
-            else if (resultAccess.access_status.code == code2)
+            else if (resultAccess.access_status.code == (int)ResultCodeEnum.errornotfind)
             {
                 FileRestoreFolderListWin fileRestoreFolderListWin = new FileRestoreFolderListWin(content);
                 fileRestoreFolderListWin.ShowDialog();

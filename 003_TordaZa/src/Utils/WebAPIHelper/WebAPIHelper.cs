@@ -124,7 +124,7 @@ namespace TordaZa.Utils
                     if (e.Status == WebExceptionStatus.Timeout)
                     {
                         result.Success = false;
-                        result.MessageCode = 19000;
+                        result.MessageCode = (int)ResultCodeEnum.out_time;
                         result.Message = "Timeout！";
                         return result;
                     }
@@ -174,13 +174,13 @@ namespace TordaZa.Utils
                                     result.ResultValue = webm.result;
 
                                     //成功结果
-                                    if (result.MessageCode == 20000)
+                                    if (result.MessageCode == (int)ResultCodeEnum.success)
                                     {
                                         result.Success = true;
                                         result.Message = "";
                                     }
                                     //退出登录
-                                    else if (48501 == result.MessageCode &&
+                                    else if ((int)ResultCodeEnum.maintenance == result.MessageCode &&
                                              message.Action != "login" &&
                                              message.Action != "version-check" && !LocalSetting.IsLogOut)
                                     {
@@ -216,7 +216,7 @@ namespace TordaZa.Utils
                                         // ResultLogoutCodeEnum; Enum.GetName returns null for
                                         // undefined values. Code 40040 leads to the upgrade prompt
                                         // instead of a logout.
-                                        if (40040 != result.MessageCode)
+                                        if ((int)ResultLogoutCodeEnum.AppUpdate != result.MessageCode)
                                         {
                                             LocalSetting.IsLogOut = true;
                                             LocalSetting.IsShowToast = false;
@@ -282,7 +282,7 @@ namespace TordaZa.Utils
                 if (LocalSetting.ProxyInfo != null)
                 {
                     //手动
-                    if ("2" == LocalSetting.ProxyInfo.Proxy_Mode)
+                    if (((int)ProxyModeEnum.Manual).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
                     {
                         if (!string.IsNullOrEmpty(LocalSetting.ProxyInfo.Proxy_Ip))
                         {
@@ -297,7 +297,7 @@ namespace TordaZa.Utils
                                 UseDefaultCredentials = false
                             };
 
-                            if ("0" != LocalSetting.ProxyInfo.Proxy_Auth)
+                            if (((int)ProxyAuthEnum.None).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
                             {
                                 proxy.Credentials = GetProxyAuthCache(LocalSetting.ProxyInfo, proxy.Address);
                             }
@@ -312,14 +312,14 @@ namespace TordaZa.Utils
                         }
                     }
                     //系统代理
-                    else if ("1" == LocalSetting.ProxyInfo.Proxy_Mode)
+                    else if (((int)ProxyModeEnum.SystemWeb).ToString() == LocalSetting.ProxyInfo.Proxy_Mode)
                     {
                         IWebProxy proxy = WebRequest.GetSystemWebProxy();
                         Uri proxyUri = new Uri(LocalSetting.ProxyHttpUrl);
                         // The system proxy is resolved for ProxyHttpUrl, and credentials are
                         // registered under the address it returns.
                         Uri proxyAddress = proxy.GetProxy(proxyUri);
-                        if ("0" != LocalSetting.ProxyInfo.Proxy_Auth)
+                        if (((int)ProxyAuthEnum.None).ToString() != LocalSetting.ProxyInfo.Proxy_Auth)
                         {
                             proxy.Credentials = GetProxyAuthCache(LocalSetting.ProxyInfo, proxyAddress);
                         }
@@ -353,17 +353,17 @@ namespace TordaZa.Utils
                 NetworkCredential credential = new NetworkCredential(proxyInfo.Proxy_UserId, proxyInfo.Proxy_Psd);
 
                 //Basic
-                if ("1" == proxyInfo.Proxy_Auth)
+                if (((int)ProxyAuthEnum.Basic).ToString() == proxyInfo.Proxy_Auth)
                 {
                     cache.Add(proxyUri, "Basic", credential);
                 }
                 //Digest
-                else if ("2" == proxyInfo.Proxy_Auth)
+                else if (((int)ProxyAuthEnum.Digest).ToString() == proxyInfo.Proxy_Auth)
                 {
                     cache.Add(proxyUri, "Digest", credential);
                 }
                 //NTLM
-                else if ("3" == proxyInfo.Proxy_Auth)
+                else if (((int)ProxyAuthEnum.NTLM).ToString() == proxyInfo.Proxy_Auth)
                 {
                     cache.Add(proxyUri, "NTLM", credential);
                 }

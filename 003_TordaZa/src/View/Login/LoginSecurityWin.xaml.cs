@@ -37,8 +37,6 @@ namespace TordaZa.View.Login
         /// <param name="e">RoutedEventArgsオブジェクト</param>
         private async void Btn_Authenticate_Click(object sender, RoutedEventArgs e)
         {
-            // API実行の標準処理でエラーと出力するコード
-            int responseCode = 40204;
             // The grid is disabled for the whole call, so repeated clicks cannot start parallel
             // requests.
             try
@@ -90,8 +88,8 @@ namespace TordaZa.View.Login
                     {
                         BlnAuthenticated = false;
                         // The lock branch is taken when the lock flag is set or when the status
-                        // code equals responseCode. Both branches show the same server message.
-                        if (factorAuthResult.account_lock_status || responseCode == factorAuthResult.access_status.code)
+                        // code equals AccountLocked. Both branches show the same server message.
+                        if (factorAuthResult.account_lock_status || (int)WebAPIHelper.ResultLogoutCodeEnum.AccountLocked == factorAuthResult.access_status.code)
                         {
                             // 2要素認証でロック時、ステータスエラーと合わせて端末ロックのエラーを表示する
                             txb_Tips.Text = factorAuthResult.access_status.message;
@@ -130,9 +128,6 @@ namespace TordaZa.View.Login
         /// <param name="e">RoutedEventArgsオブジェクト</param>
         private async void Btn_Resend_Click(object sender, RoutedEventArgs e)
         {
-            // API実行の標準処理でエラーと出力するコード
-            int responseCode = 46004;
-
             try
             {
                 grid_Security.IsEnabled = false;
@@ -170,9 +165,9 @@ namespace TordaZa.View.Login
                     }
                     else
                     {
-                        // A failure whose code equals responseCode also clears the entered code.
+                        // A failure whose code equals CodeSent also clears the entered code.
                         // The server message is shown for every failure.
-                        if (responseCode == resendFactorAuthResult.access_status.code)
+                        if ((int)WebAPIHelper.LoginAuthEnum.CodeSent == resendFactorAuthResult.access_status.code)
                         {
                             // 二要素認証コードクリア
                             Dispatcher.Invoke(new Action(delegate { txt_AuthCode.Text = ""; }));

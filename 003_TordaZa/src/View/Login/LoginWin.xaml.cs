@@ -68,7 +68,7 @@ namespace TordaZa.View.Login
                 if (dtLastOnceUser != null && dtLastOnceUser.Rows.Count > 0)
                 {
                     _saveLoginInfo = dtLastOnceUser.Rows[0]["config_value"].ToString();
-                    if ((1).ToString() == _saveLoginInfo)
+                    if (((int)TrueEnum.True).ToString() == _saveLoginInfo)
                     {
                         ckb_SaveFlag.IsChecked = true;
                         DataTable dtOnceUser = SQLiteUtil.GetTbUser("", "", "", -1);
@@ -111,17 +111,17 @@ namespace TordaZa.View.Login
                 if (!string.IsNullOrEmpty(_loginType) && _loginType.Contains("|"))
                 {
                     string[] types = _loginType.Split('|');
-                    if ((3).ToString() == types[0])
+                    if (((int)LoginTypeEnum.Maintenance).ToString() == types[0])
                     {
                         ShowMaintenance(CommonUtils.Base64Decode(types[1], null));
                     }
                 }
                 else if (!string.IsNullOrEmpty(txt_Domain.Text.Trim()) && !string.IsNullOrEmpty(txt_LoginUser.Text.Trim()) && !string.IsNullOrEmpty(txt_Password.Password))
                 {
-                    if ((1).ToString() == _loginType)
+                    if (((int)LoginTypeEnum.AutoLogin).ToString() == _loginType)
                     {
                         //　自動ログイン
-                        if ((1).ToString() == _saveLoginInfo)
+                        if (((int)TrueEnum.True).ToString() == _saveLoginInfo)
                         {
                             Login(true);
                         }
@@ -501,11 +501,11 @@ namespace TordaZa.View.Login
                             {
                                 if (ckb_SaveFlag.IsChecked == true)
                                 {
-                                    _saveLoginInfo = (1).ToString();
+                                    _saveLoginInfo = ((int)TrueEnum.True).ToString();
                                 }
                                 else
                                 {
-                                    _saveLoginInfo = (0).ToString();
+                                    _saveLoginInfo = ((int)TrueEnum.False).ToString();
                                 }
                                 SQLiteUtil.SaveTbConfig(ViewTbConfig.SaveLoginInfoConfig, _saveLoginInfo);
                             }
@@ -675,11 +675,11 @@ namespace TordaZa.View.Login
                 {
                     if (ckb_SaveFlag.IsChecked == true && string.IsNullOrWhiteSpace(relayState))
                     {
-                        _saveLoginInfo = (1).ToString();
+                        _saveLoginInfo = ((int)TrueEnum.True).ToString();
                     }
                     else
                     {
-                        _saveLoginInfo = (0).ToString();
+                        _saveLoginInfo = ((int)TrueEnum.False).ToString();
                     }
                     SQLiteUtil.SaveTbConfig(ViewTbConfig.SaveLoginInfoConfig, _saveLoginInfo);
                 }
@@ -734,18 +734,17 @@ namespace TordaZa.View.Login
                 {
                     return APIFunc.AppVersionCheck();
                 });
-                var appVersionResult = resultModel;
-                if (appVersionResult != null && appVersionResult.access_status != null)
+                if (resultModel != null && resultModel.access_status != null)
                 {
-                    if (appVersionResult.access_status.success)
+                    if (resultModel.access_status.success)
                     {
-                        if (!string.IsNullOrWhiteSpace(appVersionResult.download_url))
+                        if (!string.IsNullOrWhiteSpace(resultModel.download_url))
                         {
                             string strContent = LocalSetting.GetLanguageResources("Msg_UpdateTip").Replace("\\n", "\n");
                             var upgradeControlWin = new UpgradeControlWin(null, strContent, LocalSetting.GetLanguageResources("Win_Title"), MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_UpdateNow"), LocalSetting.GetLanguageResources("Btn_Msg_UpdateNextTime"))
                             {
                                 // バージョン情報
-                                UpgradeVersion = appVersionResult.latest_version,
+                                UpgradeVersion = resultModel.latest_version,
                                 UpgradeCancel = true,
                                 MinWidth = 400,
                                 ShowInTaskbar = true
@@ -753,7 +752,7 @@ namespace TordaZa.View.Login
                             if (upgradeControlWin.ShowDialog() == true)
                             {
                                 Hide();
-                                LocalSetting.AppUpdate(appVersionResult.download_url, appVersionResult.upgrade_type);
+                                LocalSetting.AppUpdate(resultModel.download_url, resultModel.upgrade_type);
                             }
                             else
                             {
@@ -765,9 +764,9 @@ namespace TordaZa.View.Login
                                 {
                                     currentVersion = dtVersion.Rows[0]["config_value"].ToString();
                                 }
-                                if (string.IsNullOrEmpty(currentVersion) || currentVersion != appVersionResult.latest_version)
+                                if (string.IsNullOrEmpty(currentVersion) || currentVersion != resultModel.latest_version)
                                 {
-                                    SQLiteUtil.SaveTbConfig(ViewTbConfig.CancelUpgradeVersionConfig, appVersionResult.latest_version);
+                                    SQLiteUtil.SaveTbConfig(ViewTbConfig.CancelUpgradeVersionConfig, resultModel.latest_version);
                                 }
                             }
                         }
@@ -776,7 +775,7 @@ namespace TordaZa.View.Login
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            txb_Tips.Text = appVersionResult.access_status.message;
+                            txb_Tips.Text = resultModel.access_status.message;
                         });
                         return;
                     }
@@ -909,7 +908,7 @@ namespace TordaZa.View.Login
                             txb_Tips.Text = GetResourceMsg("Cooperation_Error").ToString();
                             return;
                         }
-                        if (20000.ToString() != parameters["code"])
+                        if (((int)ResultCodeEnum.success).ToString() != parameters["code"])
                         {
                             if (!string.IsNullOrWhiteSpace(parameters["msg"]))
                             {
