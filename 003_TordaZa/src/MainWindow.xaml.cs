@@ -140,7 +140,7 @@ namespace TordaZa
                 #endregion
 
                 #region 本機端回傳資訊初始化
-                if (3 == LocalSetting.LoginUserInfo.user_level)//群組服務帳號
+                if ((int)UserLevelEnum.CustomUser == LocalSetting.LoginUserInfo.user_level)//群組服務帳號
                 {
                     tvi_MyFolder.Visibility = Visibility.Collapsed;
                     dpl_Capacity.Visibility = Visibility.Collapsed;
@@ -187,12 +187,12 @@ namespace TordaZa
             };
             pathViewModel.PathData = new FilePath()
             {
-                path_num = new string[] { "0" },
+                path_num = new string[] { LocalSetting.RootObjectNum },
                 path_name = "/",
                 show_path_num = new string[] { },
                 show_path_name = ""
             };
-            pathViewModel.ObjectNum = "0";
+            pathViewModel.ObjectNum = LocalSetting.RootObjectNum;
             pathViewModel.ObjectName = "/";
             return pathViewModel;
         }
@@ -210,7 +210,7 @@ namespace TordaZa
             };
             pathViewModel.BackupPathData = new BackupPath()
             {
-                path_num = new string[] { "0" },
+                path_num = new string[] { LocalSetting.RootObjectNum },
                 path_name = "/"
             };
             pathViewModel.Branch = "";
@@ -398,7 +398,7 @@ namespace TordaZa
 
                 // Same level that hides My Folder and the capacity panel in InitUIData. For other
                 // users the capacity handler runs once at startup to fill in its figures.
-                if (3 != LocalSetting.LoginUserInfo.user_level)
+                if ((int)UserLevelEnum.CustomUser != LocalSetting.LoginUserInfo.user_level)
                 {
                     //容量異動檢測
                     Task.Factory.StartNew(() =>
@@ -856,7 +856,7 @@ namespace TordaZa
                 // CancelLogout read to skip the second server logout and the unsaved-edits prompt.
                 process.StartInfo.FileName = System.Reflection.Assembly.GetEntryAssembly().Location;
                 process.StartInfo.UseShellExecute = false;
-                process.StartInfo.Arguments = (0).ToString();
+                process.StartInfo.Arguments = ((int)LoginTypeEnum.None).ToString();
                 process.Start();
 
                 //關閉當下的主畫面
@@ -880,9 +880,6 @@ namespace TordaZa
         /// <param name="e"></param>
         private async void Pop_Capacity_Opened(object sender, EventArgs e)
         {
-            // The offline result is stamped with this code so it goes through the same
-            // code-to-name check as an online reply.
-            int numBnd = 20000;
             try
             {
                 string capacityContent = "( {0} MB / - MB )";
@@ -905,7 +902,9 @@ namespace TordaZa
                         {
                             if (dataTable.Rows.Count > 0)
                             {
-                                sizeResult.access_status = new AccessStatus() { code = numBnd };
+                                // The offline result is stamped with this code so it goes through
+                                // the same code-to-name check as an online reply.
+                                sizeResult.access_status = new AccessStatus() { code = (int)WebAPIHelper.ResultCodeEnum.success };
                                 sizeResult.user_used_size = Double.TryParse(dataTable.Rows[0]["user_used_size"].ToString(), out double query_user_used_size) ? query_user_used_size : 0;
                                 sizeResult.user_size = Double.TryParse(dataTable.Rows[0]["user_size"].ToString(), out double query_user_size) ? query_user_size : 0;
                                 sizeResult.user_download_size = Double.TryParse(dataTable.Rows[0]["user_download_size"].ToString(), out double query_user_download_size) ? query_user_download_size : 0;
@@ -1188,7 +1187,7 @@ namespace TordaZa
                                     }
                                     else
                                     {
-                                        myFolderPage = new MyFolderPage(pathViewModel, 0);
+                                        myFolderPage = new MyFolderPage(pathViewModel, (int)FileScopeEnum.home);
                                         frm_content.NavigationService.Navigate(myFolderPage);
                                     }
                                     break;
@@ -1203,7 +1202,7 @@ namespace TordaZa
                                     }
                                     else
                                     {
-                                        publicFolder = new PublicFolder(pathViewModel, 1);
+                                        publicFolder = new PublicFolder(pathViewModel, (int)FileScopeEnum.common);
                                         frm_content.NavigationService.Navigate(publicFolder);
                                     }
                                     break;
@@ -1467,7 +1466,7 @@ namespace TordaZa
                                                 // a "/" display path.
                                                 if (filePathNumList.Count == 0)
                                                 {
-                                                    filePathNumList.Add("0");
+                                                    filePathNumList.Add(LocalSetting.RootObjectNum);
                                                     // These writes go to the expanded node's PathData
                                                     // (see filePath above). show_path_num itself is not
                                                     // written, so the seed repeats on every expansion of
@@ -2474,11 +2473,11 @@ namespace TordaZa
                     // Only the head item is moved, and only when it is not downloading, not close
                     // and not yet marked with DownloadSort 1. The mark makes sure each item is
                     // moved at most once.
-                    if (!downloadItemOne.IsDownloading && downloadItemOne.DownloadTag != DownloadEnum.close && downloadItemOne.DownloadSort != 1)
+                    if (!downloadItemOne.IsDownloading && downloadItemOne.DownloadTag != DownloadEnum.close && downloadItemOne.DownloadSort != (int)DownloadSortEnum.InProgress)
                     {
                         for (int i = 1; i < FilesDownloadItem.DownloadItemList.Count; i++)
                         {
-                            if (FilesDownloadItem.DownloadItemList[i].DownloadSort == 1)
+                            if (FilesDownloadItem.DownloadItemList[i].DownloadSort == (int)DownloadSortEnum.InProgress)
                             {
                                 // Moves the head to just before the first item already marked.
                                 // Example: [H, a, b(marked), c] finds b at i=2 and becomes [a, H,
@@ -2489,7 +2488,7 @@ namespace TordaZa
                                     FilesDownloadItem.DownloadItemList.Remove(downloadItemOne);
                                     FilesDownloadItem.DownloadItemList.Insert(i - 1, downloadItemOne);
                                 }
-                                downloadItemOne.DownloadSort = 1;
+                                downloadItemOne.DownloadSort = (int)DownloadSortEnum.InProgress;
                                 break;
                             }
                             else if (i == FilesDownloadItem.DownloadItemList.Count - 1)
@@ -2497,14 +2496,14 @@ namespace TordaZa
                                 // When no marked item exists, H goes to the end. Example: [H, a,
                                 // b] becomes [a, b, H].
                                 FilesDownloadItem.DownloadItemList.Remove(downloadItemOne);
-                                downloadItemOne.DownloadSort = 1;
+                                downloadItemOne.DownloadSort = (int)DownloadSortEnum.InProgress;
                                 FilesDownloadItem.DownloadItemList.Add(downloadItemOne);
                                 break;
                             }
                         }
                         // Also covers a one-item list, where the loop never runs and H is marked
                         // in place.
-                        downloadItemOne.DownloadSort = 1;
+                        downloadItemOne.DownloadSort = (int)DownloadSortEnum.InProgress;
                     }
                 }
             }
@@ -2548,7 +2547,7 @@ namespace TordaZa
             {
                 // Active DownloadType 1 entries (close or Downloading) need the user's
                 // confirmation before removal, asked once for all of them.
-                if (downloadItems.Any(downloadItem => downloadItem.DownloadType == 1
+                if (downloadItems.Any(downloadItem => downloadItem.DownloadType == (int)DownloadTypeEnum.Open
                     && (downloadItem.DownloadTag == DownloadEnum.close || downloadItem.DownloadTag == DownloadEnum.Downloading)))
                 {
                     string messageTip = LocalSetting.GetLanguageResources("Msg_CancelDownlod");
@@ -2561,7 +2560,7 @@ namespace TordaZa
                 foreach (DownloadItemModel downloadItem in downloadItems)
                 {
                     // DownloadType 1 entries live in DownloadCacheListDic under "ObjectNum|target".
-                    if (downloadItem.DownloadType == 1)
+                    if (downloadItem.DownloadType == (int)DownloadTypeEnum.Open)
                     {
                         downloadItem.IsDownloading = false;
 
@@ -2578,7 +2577,7 @@ namespace TordaZa
                             }
                         }
                     }
-                    else if(downloadItem.DownloadType != 3)
+                    else if(downloadItem.DownloadType != (int)DownloadTypeEnum.OfflineDownload)
                     {
                         // Types other than 1 and 3 are looked up in DownloadOrderedDict under
                         // "ObjectNum|target|Version|FileDownloadPath". Type 3 is only taken off
@@ -2590,16 +2589,16 @@ namespace TordaZa
                         LocalSetting.IsWaitingDownload = true;//暫停下載佇列
 
                         //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
-                        string keyVname = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
+                        string downloadKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
                             + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
-                        if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(keyVname))
+                        if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(downloadKey))
                         {
-                            ((DownloadItemModel)LocalSetting.DownloadOrderedDict[keyVname]).IsDownloading = false;
-                            LocalSetting.DownloadOrderedDict.Remove(keyVname);
+                            ((DownloadItemModel)LocalSetting.DownloadOrderedDict[downloadKey]).IsDownloading = false;
+                            LocalSetting.DownloadOrderedDict.Remove(downloadKey);
                         }
 
                         //刪除中途未完成檔案
-                        if (downloadItem.DownloadType == 2)
+                        if (downloadItem.DownloadType == (int)DownloadTypeEnum.Offline)
                         {
                             // For type 2 the partial file FileName + ".tmp" inside
                             // FileDownloadPath is deleted as well.
@@ -2643,7 +2642,7 @@ namespace TordaZa
                 DownloadItemModel downloadItem = lv_Download.SelectedItem as DownloadItemModel;
                 // Types 1 and 2 have no finished file to show. The path is quoted so Explorer gets
                 // it as one argument even when it contains spaces.
-                if (downloadItem.DownloadType != 1 && downloadItem.DownloadType != 2)
+                if (downloadItem.DownloadType != (int)DownloadTypeEnum.Open && downloadItem.DownloadType != (int)DownloadTypeEnum.Offline)
                 {
                     //開啟檔案位置
                     System.Diagnostics.Process.Start("Explorer.exe", @"/select," + "\"" + downloadItem.FileDownloadName + "\"");
@@ -2859,13 +2858,13 @@ namespace TordaZa
                     offlineFileInfoModel.local_size = fileInfo.Length;
                     // change_status "0" becomes "4" and "3" becomes "5". Any other status is kept,
                     // and only time and size are written.
-                    if ("0" == offlineFileInfoModel.change_status)
+                    if (((int)OfflineChangeStatusEnum.None).ToString() == offlineFileInfoModel.change_status)
                     {
-                        offlineFileInfoModel.change_status = "4";
+                        offlineFileInfoModel.change_status = ((int)OfflineChangeStatusEnum.LocalChanged).ToString();
                     }
-                    else if("3" == offlineFileInfoModel.change_status)
+                    else if(((int)OfflineChangeStatusEnum.ServerChanged).ToString() == offlineFileInfoModel.change_status)
                     {
-                        offlineFileInfoModel.change_status = "5";
+                        offlineFileInfoModel.change_status = ((int)OfflineChangeStatusEnum.AllChanged).ToString();
                     }
                     SQLiteUtil.UpdateTbOfflineFileChangeTime(offlineFileInfoModel);
 
@@ -2972,13 +2971,13 @@ namespace TordaZa
                     renamedFileInfoModel = SQLiteUtil.GetOfflineFileInfoModel(renamedTable.Rows[0]);
                     renamedFileInfoModel.local_update_time = CommonUtils.TimeConvertLocalTo(CommonUtils.GetNowString("yyyy-MM-dd HH:mm:ss"), "Tokyo Standard Time");
                     renamedFileInfoModel.local_size = renamedFileInfo.Length;
-                    if ("0" == renamedFileInfoModel.change_status)
+                    if (((int)OfflineChangeStatusEnum.None).ToString() == renamedFileInfoModel.change_status)
                     {
-                        renamedFileInfoModel.change_status = "4";
+                        renamedFileInfoModel.change_status = ((int)OfflineChangeStatusEnum.LocalChanged).ToString();
                     }
-                    else if ("3" == renamedFileInfoModel.change_status)
+                    else if (((int)OfflineChangeStatusEnum.ServerChanged).ToString() == renamedFileInfoModel.change_status)
                     {
-                        renamedFileInfoModel.change_status = "5";
+                        renamedFileInfoModel.change_status = ((int)OfflineChangeStatusEnum.AllChanged).ToString();
                     }
                     SQLiteUtil.UpdateTbOfflineFileChangeTime(renamedFileInfoModel);
 
@@ -3040,7 +3039,7 @@ namespace TordaZa
                 // least one cached edit file has SaveTag 1, 2, 3 or 5.
                 if (!LocalSetting.IsLogOut && LocalSetting.IsShowSaveList && LocalSetting.CacheFileListDic != null && LocalSetting.CacheFileListDic.Count > 0)
                 {
-                    List<CacheFileInfoModel> cacheFileInfos = LocalSetting.CacheFileListDic.Values.Where(x => 5 == x.SaveTag || 1 == x.SaveTag || 2 == x.SaveTag || 3 == x.SaveTag).ToList();
+                    List<CacheFileInfoModel> cacheFileInfos = LocalSetting.CacheFileListDic.Values.Where(x => (int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag || (int)SaveEnum.Waiting == x.SaveTag || (int)SaveEnum.Saving == x.SaveTag).ToList();
 
                     if (cacheFileInfos != null && cacheFileInfos.Count > 0)
                     {
