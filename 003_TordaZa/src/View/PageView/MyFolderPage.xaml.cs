@@ -113,7 +113,7 @@ namespace TordaZa.View.PageView
             try
             {
                 // Object number "0" means the root was requested, so history starts fresh there.
-                if ("0".Equals(_pathView.ObjectNum))
+                if (LocalSetting.RootObjectNum.Equals(_pathView.ObjectNum))
                 {
                     HomeClick(LocalSetting.RootObjectNum);
                 }
@@ -344,8 +344,8 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                MessageBoxCustomWin deleteCuem = new MessageBoxCustomWin(LocalSetting.MainWind, deleteMsg, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Delete"), "");
-                if (true == deleteCuem.ShowDialog())
+                MessageBoxCustomWin deleteConfirmWin = new MessageBoxCustomWin(LocalSetting.MainWind, deleteMsg, "", MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Delete"), "");
+                if (true == deleteConfirmWin.ShowDialog())
                 {
                     string tagShow = DateTime.Now.Ticks.ToString();
                     try
@@ -371,13 +371,13 @@ namespace TordaZa.View.PageView
                                 }
                         };
 
-                        ResultAccessStatus directList = await Task.Factory.StartNew(() =>
+                        ResultAccessStatus result = await Task.Factory.StartNew(() =>
                         {
                             return APIFunc.RemoveFilesFolders(removeFilesFoldersRequest);
                         });
 
                         //通过返回值判断是否正常返回
-                        if (directList != null && directList.access_status.success)
+                        if (result != null && result.access_status.success)
                         {
                             LocalSetting.ToastMessageShow(this.FindResource("Msg_Deleted").ToString(), false);
                         }
@@ -913,8 +913,7 @@ namespace TordaZa.View.PageView
                                             if (directory.filelist.content.Count > 0)
                                             {
                                                 // A hidden dummy child keeps the expander arrow on a
-                                                // collapsed root that has subfolders (see the
-                                                // original comment above).
+                                                // collapsed root that has subfolders.
                                                 if (LocalSetting.MainWind.tvi_MyFolder.Items.Count <= 0)
                                                 {
                                                     //增加一个空的子节点，避免文件夹显示无Expanded按钮
@@ -1833,7 +1832,7 @@ namespace TordaZa.View.PageView
 
                     if (FileTypeEnum.dir.ToString() == item.type)
                     {
-                        FilelistRequestModel directList = new FilelistRequestModel()
+                        FilelistRequestModel filelistRequest = new FilelistRequestModel()
                         {
                             target = _target,
                             path_num = parentPath.path_num,
@@ -1847,7 +1846,7 @@ namespace TordaZa.View.PageView
                             rows = 0
                         };
 
-                        FilelistResultModel filelistResult = APIFunc.GetFilelist(directList);
+                        FilelistResultModel filelistResult = APIFunc.GetFilelist(filelistRequest);
 
                         if (filelistResult != null)
                         {
@@ -2197,21 +2196,21 @@ namespace TordaZa.View.PageView
                 {
                     LocalSetting.ShowWaiting(tagShow);
 
-                    FoldersResultModel aportFolder = await Task.Factory.StartNew(() =>
+                    FoldersResultModel foldersResult = await Task.Factory.StartNew(() =>
                     {
-                        return APIFunc.CreateFolder(_fileView.PathData, fileName, _target, "-1", 0);
+                        return APIFunc.CreateFolder(_fileView.PathData, fileName, _target, "-1", (int)FolderCreateTypeEnum.Create);
                     });
 
-                    if (aportFolder != null && aportFolder.access_status != null)
+                    if (foldersResult != null && foldersResult.access_status != null)
                     {
-                        if (aportFolder.access_status.success)
+                        if (foldersResult.access_status.success)
                         {
                             LocalSetting.ToastMessageShow(this.FindResource("Msg_Saved").ToString(), false);
                             RefreshClick(null);
                         }
                         else
                         {
-                            LocalSetting.ToastMessageShow(aportFolder.access_status.message, true);
+                            LocalSetting.ToastMessageShow(foldersResult.access_status.message, true);
 
                             // After a server error the edit box gets focus again, so the user can
                             // fix the name without starting over.
@@ -2347,23 +2346,23 @@ namespace TordaZa.View.PageView
                 {
                     LocalSetting.ShowWaiting(tagShow);
 
-                    ResultAccessStatus directList = await Task.Factory.StartNew(() =>
+                    ResultAccessStatus result = await Task.Factory.StartNew(() =>
                     {
                         return APIFunc.DeleteFile(deleteFileList, _target);
                     });
 
-                    if (directList != null && directList.access_status != null)
+                    if (result != null && result.access_status != null)
                     {
-                        if (directList.access_status.success)
+                        if (result.access_status.success)
                         {
                             LocalSetting.ToastMessageShow(this.FindResource("Msg_Deleted").ToString(), false);
                             RefreshClick(null);
                         }
                         else
                         {
-                            if (!string.IsNullOrWhiteSpace(directList.access_status.message))
+                            if (!string.IsNullOrWhiteSpace(result.access_status.message))
                             {
-                                LocalSetting.ToastMessageShow(directList.access_status.message, true);
+                                LocalSetting.ToastMessageShow(result.access_status.message, true);
                             }
                         }
                     }
@@ -2413,14 +2412,14 @@ namespace TordaZa.View.PageView
                 {
                     LocalSetting.ShowWaiting(tagShow);
 
-                    ResultAccessStatus directList = await Task.Factory.StartNew(() =>
+                    ResultAccessStatus result = await Task.Factory.StartNew(() =>
                     {
                         return APIFunc.FavoriteFile(_fileView.PathData, favoriteFileLists, _target, "");
                     });
 
-                    if (directList != null)
+                    if (result != null)
                     {
-                        if (directList.access_status.success)
+                        if (result.access_status.success)
                         {
                             LocalSetting.ToastMessageShow(this.FindResource("Msg_Saved").ToString(), false);
 
@@ -2436,9 +2435,9 @@ namespace TordaZa.View.PageView
                         }
                         else
                         {
-                            if (!string.IsNullOrWhiteSpace(directList.access_status.message))
+                            if (!string.IsNullOrWhiteSpace(result.access_status.message))
                             {
-                                LocalSetting.ToastMessageShow(directList.access_status.message, true);
+                                LocalSetting.ToastMessageShow(result.access_status.message, true);
                             }
                         }
                     }
@@ -2479,14 +2478,14 @@ namespace TordaZa.View.PageView
                 {
                     LocalSetting.ShowWaiting(tagShow);
 
-                    ResultAccessStatus directList = await Task.Factory.StartNew(() =>
+                    ResultAccessStatus result = await Task.Factory.StartNew(() =>
                     {
                         return APIFunc.UnFavoriteFile(_fileView.PathData, favoriteFileLists, _target, "");
                     });
 
-                    if (directList != null)
+                    if (result != null)
                     {
-                        if (directList.access_status.success)
+                        if (result.access_status.success)
                         {
                             LocalSetting.ToastMessageShow(this.FindResource("Msg_Saved").ToString(), false);
 
@@ -2501,9 +2500,9 @@ namespace TordaZa.View.PageView
                         }
                         else
                         {
-                            if (!string.IsNullOrWhiteSpace(directList.access_status.message))
+                            if (!string.IsNullOrWhiteSpace(result.access_status.message))
                             {
-                                LocalSetting.ToastMessageShow(directList.access_status.message, true);
+                                LocalSetting.ToastMessageShow(result.access_status.message, true);
                             }
                         }
                     }
@@ -2829,7 +2828,7 @@ namespace TordaZa.View.PageView
                             if (lv_file.SelectedItems.Count == 1)
                             {
                                 FileListContent fc = lv_file.SelectedItem as FileListContent;
-                                if (fc.delete_flag == 1 && UnCheckingOrVirus(fc.virus_result))
+                                if (fc.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted && UnCheckingOrVirus(fc.virus_result))
                                 {
                                     menuItem.IsEnabled = true;
                                     menuItem.Opacity = 1d;
@@ -2897,7 +2896,7 @@ namespace TordaZa.View.PageView
                                     }
                                     else if (!isBreak)
                                     {
-                                        if (!UnCheckingOrVirus(fileListContent.virus_result) || 1 == fileListContent.dw_lock || fileListContent.delete_flag == 1) //被上锁了
+                                        if (!UnCheckingOrVirus(fileListContent.virus_result) || 1 == fileListContent.dw_lock || fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted) //被上锁了
                                         {
                                             menuItem.Visibility = Visibility.Visible;
                                             menuItem.IsEnabled = false;
@@ -2934,7 +2933,7 @@ namespace TordaZa.View.PageView
                                     menuItem.Header = GetLangResource("FolderInfo");
 
                                     menuItem.Visibility = Visibility.Visible;
-                                    if (fc.delete_flag == 1)
+                                    if (fc.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                                     {
                                         menuItem.IsEnabled = false;
                                         menuItem.Opacity = 0.4;
@@ -2954,7 +2953,7 @@ namespace TordaZa.View.PageView
                                     menuItem.Icon = packIcon;
                                     menuItem.Header = GetLangResource("FileInfo");
                                     menuItem.Visibility = Visibility.Visible;
-                                    if (fc.delete_flag == 1)
+                                    if (fc.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                                     {
                                         menuItem.IsEnabled = false;
                                         menuItem.Opacity = 0.4;
@@ -3528,7 +3527,7 @@ namespace TordaZa.View.PageView
             {
                 if (lv_file.SelectedItems != null && lv_file.SelectedItems.Count > 0)
                 {
-                    DeleteWin winDelete = new DeleteWin("myFolder")
+                    DeleteWin winDelete = new DeleteWin(FunctionPageEnum.myFolder.ToString())
                     {
                         Owner = LocalSetting.MainWind
                     };
@@ -3566,7 +3565,7 @@ namespace TordaZa.View.PageView
                         return;
                     }
                     List<DownloadLinkFileList> fileLists = new List<DownloadLinkFileList>();
-                    double maxSize = 0;
+                    double sumFileSize = 0;
                     foreach (FileListContent fileListContent in lv_file.SelectedItems)
                     {
                         if (FileTypeEnum.dir.ToString().Equals(fileListContent.type) || FileTypeEnum.shortcut.ToString().Equals(fileListContent.type))
@@ -3582,15 +3581,15 @@ namespace TordaZa.View.PageView
                             LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true);
                             return;
                         }
-                        if (fileListContent.delete_flag == 1) //REcycle Bin的无效项再次过滤
+                        if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted) //REcycle Bin的无效项再次过滤
                         {
                             return;
                         }
 
-                        maxSize += fileListContent.size;
+                        sumFileSize += fileListContent.size;
                         // The size limit applies only to several files: 5 × 1024³ = 5,368,709,120
                         // bytes. A single file of any size is allowed.
-                        if (lv_file.SelectedItems.Count > 1 && maxSize > 5d * 1024 * 1024 * 1024)
+                        if (lv_file.SelectedItems.Count > 1 && sumFileSize > 5d * 1024 * 1024 * 1024)
                         {
                             LocalSetting.ToastMessageShow(String.Format(LocalSetting.GetLanguageResources("DownloadLink_NumAndSizeLimit"), "5GB", 50), true);
                             return;
@@ -3770,8 +3769,7 @@ namespace TordaZa.View.PageView
             string tagShow = DateTime.Now.Ticks.ToString();
             try
             {
-                object item = lv_file.SelectedItem;
-                FileListContent fileListContent = item as FileListContent;
+                FileListContent fileListContent = lv_file.SelectedItem as FileListContent;
                 if (fileListContent != null && VirusCheckStatus(fileListContent.virus_result))
                 {
                     LocalSetting.ShowWaiting(tagShow);
@@ -4064,11 +4062,9 @@ namespace TordaZa.View.PageView
         /// </summary>
         private void RestoreClick(object para)
         {
-            int INCOMPLETE_COLLISION_DESTINATION_INEXISTENT = 42204;
-            int RECYCLE_NAME_BEYOND_RANGE = 42210;
             try
             {
-                DeleteWin winDelete = new DeleteWin("fileRestore")
+                DeleteWin winDelete = new DeleteWin(FunctionPageEnum.fileRestore.ToString())
                 {
                     Owner = LocalSetting.MainWind
                 };
@@ -4092,8 +4088,8 @@ namespace TordaZa.View.PageView
                                 // For these two codes, RecycleRestoreCheck takes over. Only its
                                 // success shows the completion message; its other outcomes are
                                 // left to it.
-                                if ((decimal)INCOMPLETE_COLLISION_DESTINATION_INEXISTENT == result.access_status.code
-                                    || (decimal)RECYCLE_NAME_BEYOND_RANGE == result.access_status.code)
+                                if ((int)WebAPIHelper.ResultCodeEnum.errorconflict == result.access_status.code
+                                    || (int)WebAPIHelper.ResultCodeEnum.errornotfind == result.access_status.code)
                                 {
                                     if (APIFunc.RecycleRestoreCheck(result, fileListContent, _target, ""))
                                     {
@@ -4853,7 +4849,7 @@ namespace TordaZa.View.PageView
                                                         }
                                                         dt.AcceptChanges();
 
-                                                        string localKeyFiles = "";
+                                                        string changedLocalNames = "";
                                                         foreach (FileListContent itemContent in fileListMoveTemp)
                                                         {
                                                             // EditFileName carries the key_file of an existing
@@ -4898,7 +4894,7 @@ namespace TordaZa.View.PageView
                                                                     if(((int)OfflineChangeStatusEnum.LocalChanged).ToString() != drOffline[0]["change_status"].ToString() && ((int)OfflineChangeStatusEnum.AllChanged).ToString() != drOffline[0]["change_status"].ToString()){
                                                                         continue;
                                                                     }else{
-                                                                        localKeyFiles = localKeyFiles + drOffline[0]["local_name"].ToString() + "\n";
+                                                                        changedLocalNames = changedLocalNames + drOffline[0]["local_name"].ToString() + "\n";
                                                                     }
                                                                 }else{ //不存在数据判断是否有重名
                                                                     // A file that is not offline yet may still clash by
@@ -4911,10 +4907,10 @@ namespace TordaZa.View.PageView
                                                                 }
                                                             }
                                                         }
-                                                        if(!string.IsNullOrEmpty(localKeyFiles)){
+                                                        if(!string.IsNullOrEmpty(changedLocalNames)){
                                                             // If the user cancels, nothing is copied, even the
                                                             // files that had no local changes.
-                                                            if(!LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind, localKeyFiles + LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", 
+                                                            if(!LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind, changedLocalNames + LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", 
                                                                 MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_OK"), LocalSetting.GetLanguageResources("Btn_Msg_Cancel")))
                                                             {
                                                                 return;
@@ -5105,7 +5101,7 @@ namespace TordaZa.View.PageView
                                     List<string> pathNums = _fileView.PathData.path_num.ToList();
                                     pathNums.Add(file_item.object_num);
                                     string pathName = _fileView.PathData.path_name + file_item.name + "/";
-                                    MoveFile(_fileListsMove.Cast<FileListContent>().ToList(), pathNums.ToArray(), pathName);
+                                    MoveFile(_fileListsMove.ToList(), pathNums.ToArray(), pathName);
                                     return;
                                 }
                             }

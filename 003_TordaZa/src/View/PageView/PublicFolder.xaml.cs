@@ -109,7 +109,7 @@ namespace TordaZa.View.PageView
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             // A "0" object number redirects to the root with a fresh history.
-            if ("0".Equals(_pathView.ObjectNum))
+            if (LocalSetting.RootObjectNum.Equals(_pathView.ObjectNum))
             {
                 HomeClick(LocalSetting.RootObjectNum);
                 return;
@@ -206,7 +206,7 @@ namespace TordaZa.View.PageView
                                 _fileView.FileListData.Add(item);
                                 // A virus_result of "1" marks a scan still running. Those object
                                 // numbers are joined with commas, e.g. "a1,b2", for polling.
-                                if ("1" == item.virus_result)
+                                if (((int)VirusResultEnum.Checking).ToString() == item.virus_result)
                                 {
                                     objectNumStr += string.IsNullOrEmpty(objectNumStr) ? item.object_num : ("," + item.object_num);
                                 }
@@ -269,7 +269,7 @@ namespace TordaZa.View.PageView
                             {
                                 // Access 1 is read-only. Only a shortcut the user may edit is
                                 // offered for deletion.
-                                if (pathView.Access != 1)
+                                if (pathView.Access != (int)AccessEnum.ReadOnly)
                                 {
                                     //It is editable status. Prompt to delete.
                                     Task.Factory.StartNew(() =>
@@ -412,7 +412,7 @@ namespace TordaZa.View.PageView
                         string objectNumStrNew = "";
                         foreach (FileViruscheckStatus file in result.file)
                         {
-                            if ("1" == file.virus_result)
+                            if (((int)VirusResultEnum.Checking).ToString() == file.virus_result)
                             {
                                 objectNumStrNew += string.IsNullOrEmpty(objectNumStrNew) ? file.object_num : ("," + file.object_num);
                             }
@@ -693,7 +693,7 @@ namespace TordaZa.View.PageView
         /// </summary>
         private void ItemSelect(ItemCollection item, string key)
         {
-            if ("0".Equals(key))
+            if (LocalSetting.RootObjectNum.Equals(key))
             {
                 this._isRefresh = false;
                 LocalSetting.MainWind.tvi_PublicFolder.IsSelected = true;
@@ -704,7 +704,7 @@ namespace TordaZa.View.PageView
             {
                 foreach (TreeViewItem itm in item)
                 {
-                    PathViewModel pathTemp = (itm as TreeViewItem).DataContext as PathViewModel;
+                    PathViewModel pathTemp = itm.DataContext as PathViewModel;
                     if (key.Equals(pathTemp.ObjectNum))
                     {
                         this._isRefresh = false;
@@ -909,7 +909,7 @@ namespace TordaZa.View.PageView
             {
                 foreach (TreeViewItem itm in item.Items)
                 {
-                    PathViewModel pathTemp = (itm as TreeViewItem).DataContext as PathViewModel;
+                    PathViewModel pathTemp = itm.DataContext as PathViewModel;
                     if (key.Equals(pathTemp.ObjectNum))
                     {
                         if (itm.IsExpanded)
@@ -1046,7 +1046,7 @@ namespace TordaZa.View.PageView
                                 item.picture_thumbnail = "1";
                             }
                             this._fileView.FileListData.Add(item);
-                            if ("1" == item.virus_result)
+                            if (((int)VirusResultEnum.Checking).ToString() == item.virus_result)
                             {
                                 objectNumStr += string.IsNullOrEmpty(objectNumStr) ? item.object_num : ("," + item.object_num);
                             }
@@ -1240,7 +1240,7 @@ namespace TordaZa.View.PageView
                         ObjectNum = this._fileView.ObjectNum,
                         ObjectName = this._fileView.ObjectName
                     };
-                    FilesUploadWin filesUploadWin = new FilesUploadWin(new string[] { }, pathView, this._target, 7);
+                    FilesUploadWin filesUploadWin = new FilesUploadWin(new string[] { }, pathView, this._target, (int)UploadEnum.PreWaiting);
                     filesUploadWin.ShowDialog();
                     //Upload results refresh to current directory 
                     this.RefreshClick(null);
@@ -1260,7 +1260,7 @@ namespace TordaZa.View.PageView
                                 ObjectNum = this._fileView.ObjectNum,
                                 ObjectName = this._fileView.ObjectName
                             };
-                            FilesUploadWin filesUploadWin = new FilesUploadWin(files, pathView, this._target, 7);
+                            FilesUploadWin filesUploadWin = new FilesUploadWin(files, pathView, this._target, (int)UploadEnum.PreWaiting);
                             filesUploadWin.ShowDialog();
                             //Upload results refresh to current directory 
                             this.RefreshClick(null);
@@ -1372,7 +1372,7 @@ namespace TordaZa.View.PageView
                 }
                 FileListContent fileListContent = (FileListContent)this.lv_file.SelectedItem;
                 // Deleted rows (delete_flag 1), and rows still scanning or infected, never open.
-                if (fileListContent.delete_flag == 1)
+                if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                 {
                     return;
                 }
@@ -1537,8 +1537,8 @@ namespace TordaZa.View.PageView
                     if (true == win.ShowDialog())
                     {
                         //弹框风险
-                        if ("4" == win.OfflineFolderInfo.change_status
-                            || "5" == win.OfflineFolderInfo.change_status)
+                        if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == win.OfflineFolderInfo.change_status
+                            || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == win.OfflineFolderInfo.change_status)
                         {
                             // A change_status of "4" or "5" asks for confirmation with
                             // Offline_LocalChangedTip first. Declining cancels.
@@ -1733,11 +1733,11 @@ namespace TordaZa.View.PageView
                     if (!LocalSetting.NewFileObj.Equals(fileListContent.object_num))
                     {
                         fileLists.Add(fileListContent);
-                        if ("1" == fileListContent.virus_result)
+                        if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                         {
                             hsetCheck.Add(this.FindResource("Msg_VirusChecking").ToString());
                         }
-                        else if ("3" == fileListContent.virus_result)
+                        else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                         {
                             hsetCheck.Add(this.FindResource("Msg_IsVirusFile").ToString());
                         }
@@ -1805,11 +1805,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if ("1" == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         hsetCheck.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if ("3" == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         hsetCheck.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -1909,12 +1909,12 @@ namespace TordaZa.View.PageView
                         {
                             return;
                         }
-                        if ("1".Equals(item.lock_status) || 1 == item.dw_lock)
+                        if (((int)LockStatusEnum.Lock).ToString().Equals(item.lock_status) || 1 == item.dw_lock)
                         {
                             LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true);
                             return;
                         }
-                        if (item.delete_flag == 1)
+                        if (item.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                         {
                             return;
                         }
@@ -2022,11 +2022,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if ("1" == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         hsetCheck.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if ("3" == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         hsetCheck.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -2233,11 +2233,9 @@ namespace TordaZa.View.PageView
 
         private void RestoreClick(object para)
         {
-            // Failures with the codes named restoreExisted and restoreAllExisted go to
+            // Failures with the codes errorconflict and errornotfind go to
             // RecycleRestoreCheck, which decides whether the restore completes. Any other failure
             // only shows its message.
-            int restoreExisted = 42204;
-            int restoreAllExisted = 42210;
             try
             {
                 DeleteWin win = new DeleteWin(FunctionPageEnum.fileRestore.ToString());
@@ -2264,8 +2262,8 @@ namespace TordaZa.View.PageView
                             }
                             else
                             {
-                                if ((restoreExisted == result.access_status.code)
-                                    || (restoreAllExisted == result.access_status.code))
+                                if (((int)ResultCodeEnum.errorconflict == result.access_status.code)
+                                    || ((int)ResultCodeEnum.errornotfind == result.access_status.code))
                                 {
                                     //Need to popup
                                     if (APIFunc.RecycleRestoreCheck(result, fileListContent, this._target, ""))
@@ -2306,7 +2304,7 @@ namespace TordaZa.View.PageView
                     return;
                 }
                 FileListContent fileListContent = (FileListContent)this.lv_file.SelectedItem;
-                if (fileListContent.delete_flag == 1)
+                if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                 {
                     return;
                 }
@@ -2687,11 +2685,11 @@ namespace TordaZa.View.PageView
         {
             bool bRet = false;
             //Virus check in progress
-            if ("1" == virus_result)
+            if (((int)VirusResultEnum.Checking).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_VirusChecking").ToString(), true);
             }
-            else if ("3" == virus_result)
+            else if (((int)VirusResultEnum.Virus).ToString() == virus_result)
             {
                 //viruses
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_IsVirusFile").ToString(), true);
@@ -2720,7 +2718,7 @@ namespace TordaZa.View.PageView
                     LocalSetting.ShowWaiting(tagShow);
                     var foldersResult = await Task.Factory.StartNew(() =>
                         {
-                            return APIFunc.CreateFolder(this._fileView.PathData, fileName, this._target, "-1", 0);
+                            return APIFunc.CreateFolder(this._fileView.PathData, fileName, this._target, "-1", (int)FolderCreateTypeEnum.Create);
                         });
                     if (foldersResult != null && foldersResult.access_status != null)
                     {
@@ -3166,8 +3164,8 @@ namespace TordaZa.View.PageView
         private bool UnCheckingOrVirus(string virusResult)
         {
             // Same rule as VirusCheckStatus, but without a message.
-            if ("1" != virusResult
-                && "3" != virusResult)
+            if (((int)VirusResultEnum.Checking).ToString() != virusResult
+                && ((int)VirusResultEnum.Virus).ToString() != virusResult)
             {
                 return true;
             }
@@ -3212,12 +3210,12 @@ namespace TordaZa.View.PageView
                     if ("ListViewUploadCommand".Equals(item.Name))
                     {
                         // A "0" folder, read-only access and search mode all block adding content.
-                        if ("0".Equals(this._fileView.ObjectNum))
+                        if (LocalSetting.RootObjectNum.Equals(this._fileView.ObjectNum))
                         {
                             item.IsEnabled = false;
                             item.Opacity = 0.4;
                         }
-                        else if (1 == this._fileView.Access)
+                        else if ((int)AccessEnum.ReadOnly == this._fileView.Access)
                         {
                             item.IsEnabled = false;
                             item.Opacity = 0.4;
@@ -3235,12 +3233,12 @@ namespace TordaZa.View.PageView
                     }
                     if ("ListViewAddFolderCommand".Equals(item.Name))
                     {
-                        if ("0".Equals(this._fileView.ObjectNum))
+                        if (LocalSetting.RootObjectNum.Equals(this._fileView.ObjectNum))
                         {
                             item.IsEnabled = false;
                             item.Opacity = 0.4;
                         }
-                        else if (1 == this._fileView.Access)
+                        else if ((int)AccessEnum.ReadOnly == this._fileView.Access)
                         {
                             item.IsEnabled = false;
                             item.Opacity = 0.4;
@@ -3388,7 +3386,7 @@ namespace TordaZa.View.PageView
                             if (this.lv_file.SelectedItems.Count == 1)
                             {
                                 FileListContent fileListContent = (FileListContent)this.lv_file.SelectedItem;
-                                if (fileListContent.delete_flag == 1 && this.UnCheckingOrVirus(fileListContent.virus_result))
+                                if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted && this.UnCheckingOrVirus(fileListContent.virus_result))
                                 {
                                     item.IsEnabled = true;
                                     item.Opacity = 1;
@@ -3420,7 +3418,7 @@ namespace TordaZa.View.PageView
                                 }
                                 // Unlock needs a locked file, access 2 and no running or positive
                                 // scan.
-                                if ("1".Equals(fileListContent.lock_status) && 2 == fileListContent.access
+                                if (((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) && (int)AccessEnum.ReadWrite == fileListContent.access
                                     && this.UnCheckingOrVirus(fileListContent.virus_result))
                                 {
                                     item.IsEnabled = true;
@@ -3463,7 +3461,7 @@ namespace TordaZa.View.PageView
                                         item.IsEnabled = false;
                                         item.Opacity = 0.4;
                                     }
-                                    else if (1 == this._fileView.Access)
+                                    else if ((int)AccessEnum.ReadOnly == this._fileView.Access)
                                     {
                                         item.IsEnabled = false;
                                         item.Opacity = 0.4;
@@ -3494,7 +3492,7 @@ namespace TordaZa.View.PageView
                         case "DownloadLinkCommand":
                             if (this.lv_file.SelectedItems.Count > 0)
                             {
-                                bool isEnable = false;
+                                bool isBlocked = false;
                                 // Any folder or shortcut hides the item. Otherwise any scanning,
                                 // infected, locked or deleted file shows it disabled, matching the
                                 // checks in DownloadLinkClick.
@@ -3504,12 +3502,12 @@ namespace TordaZa.View.PageView
                                     if (FileTypeEnum.dir.ToString().Equals(file.type) || FileTypeEnum.shortcut.ToString().Equals(file.type))
                                     {
                                         item.Visibility = Visibility.Collapsed;
-                                        isEnable = true;
+                                        isBlocked = true;
                                         break;
                                     }
-                                    if (!isEnable)
+                                    if (!isBlocked)
                                     {
-                                        if (this.UnCheckingOrVirus(file.virus_result) && !"1".Equals(file.lock_status) && 1 != file.dw_lock && file.delete_flag != 1)
+                                        if (this.UnCheckingOrVirus(file.virus_result) && !((int)LockStatusEnum.Lock).ToString().Equals(file.lock_status) && 1 != file.dw_lock && file.delete_flag != (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                                         {
                                             continue;
                                         }
@@ -3517,10 +3515,10 @@ namespace TordaZa.View.PageView
                                         item.Visibility = Visibility.Visible;
                                         item.IsEnabled = false;
                                         item.Opacity = 0.4;
-                                        isEnable = true;
+                                        isBlocked = true;
                                     }
                                 }
-                                if (!isEnable)
+                                if (!isBlocked)
                                 {
                                     item.Visibility = Visibility.Visible;
                                     item.IsEnabled = true;
@@ -3544,7 +3542,7 @@ namespace TordaZa.View.PageView
                                     item.Icon = picon;
                                     item.Header = this.GetLangResource("FolderInfo");
                                     item.Visibility = Visibility.Visible;
-                                    if (fileListContent.delete_flag == 1)
+                                    if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                                     {
                                         item.IsEnabled = false;
                                         item.Opacity = 0.4;
@@ -3561,7 +3559,7 @@ namespace TordaZa.View.PageView
                                     item.Icon = picon;
                                     item.Header = this.GetLangResource("FileInfo");
                                     item.Visibility = Visibility.Visible;
-                                    if (fileListContent.delete_flag == 1)
+                                    if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                                     {
                                         item.IsEnabled = false;
                                         item.Opacity = 0.4;
@@ -3681,7 +3679,7 @@ namespace TordaZa.View.PageView
                                         }
                                     }
                                     // Permission control
-                                    if (2 != fileListContent.access)
+                                    if ((int)AccessEnum.ReadWrite != fileListContent.access)
                                     {
                                         // Without access 2, rename and delete stay disabled. These
                                         // checks run after the type rules so they can override
@@ -3696,7 +3694,7 @@ namespace TordaZa.View.PageView
                                     if ("MoveCommand".Equals(item.Name))
                                     {
                                         // Prohibition of root directory
-                                        if (2 == fileListContent.access
+                                        if ((int)AccessEnum.ReadWrite == fileListContent.access
                                             && !LocalSetting.RootObjectNum.Equals(_fileView.ObjectNum)
                                             && this.UnCheckingOrVirus(fileListContent.virus_result))
                                         {
@@ -3726,7 +3724,7 @@ namespace TordaZa.View.PageView
                                     }
                                 }
                                 //Lock file status every operation to be locked
-                                if ("1".Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
+                                if (((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
                                 {
                                     // A locked file (lock_status "1" or dw_lock 1) blocks move,
                                     // delete, open, rename and open-with. This runs last and
@@ -3787,7 +3785,7 @@ namespace TordaZa.View.PageView
                                 foreach (FileListContent file in this.lv_file.SelectedItems)
                                 {
                                     // Lack of privileges
-                                    if (2 != file.access)
+                                    if ((int)AccessEnum.ReadWrite != file.access)
                                     {
                                         if ("MoveCommand".Equals(item.Name) || "DeleteCommand".Equals(item.Name))
                                         {
@@ -3795,7 +3793,7 @@ namespace TordaZa.View.PageView
                                             item.Opacity = 0.4;
                                         }
                                     }
-                                    if ("1".Equals(file.lock_status) || 1 == file.dw_lock)
+                                    if (((int)LockStatusEnum.Lock).ToString().Equals(file.lock_status) || 1 == file.dw_lock)
                                     {
                                         if ("MoveCommand".Equals(item.Name) || "DeleteCommand".Equals(item.Name))
                                         {
@@ -4049,7 +4047,7 @@ namespace TordaZa.View.PageView
                 FileListContent fileListContent = listViewItem.DataContext as FileListContent;
                 lv_file.SelectedItem = fileListContent;
                 // Locked rows are refused before anything else.
-                if ("1".Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
+                if (((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) || 1 == fileListContent.dw_lock)
                 {
                     LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true);
                     return;
@@ -4369,7 +4367,7 @@ namespace TordaZa.View.PageView
                                                                 dataRow["local_name"] = dataRow["local_name"].ToString().ToLower();
                                                             }
                                                             dataTable.AcceptChanges();
-                                                            string isChangeStr = "";
+                                                            string changedLocalNames = "";
                                                             foreach (FileListContent file2 in fileListDownload)
                                                             {
                                                                 // EditFileName is reused to carry the key_file of an
@@ -4419,9 +4417,9 @@ namespace TordaZa.View.PageView
                                                                         // A change_status of "4" or "5" adds the local name
                                                                         // to one list, so the user is asked once for all
                                                                         // such files before continuing.
-                                                                        if (("4" == dataRowsFile[0]["change_status"].ToString()) || "5" == dataRowsFile[0]["change_status"].ToString())
+                                                                        if ((((int)OfflineChangeStatusEnum.LocalChanged).ToString() == dataRowsFile[0]["change_status"].ToString()) || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == dataRowsFile[0]["change_status"].ToString())
                                                                         {
-                                                                            isChangeStr += dataRowsFile[0]["local_name"].ToString() + "\n";
+                                                                            changedLocalNames += dataRowsFile[0]["local_name"].ToString() + "\n";
                                                                         }
                                                                         else
                                                                         {
@@ -4444,8 +4442,8 @@ namespace TordaZa.View.PageView
                                                             // The prompt appears only when some file had
                                                             // change_status "4" or "5". Cancelling drops the
                                                             // whole offline copy.
-                                                            if (!string.IsNullOrEmpty(isChangeStr) && !LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind,
-                                                                            isChangeStr + LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", MessageBoxButtonEnum.None,
+                                                            if (!string.IsNullOrEmpty(changedLocalNames) && !LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind,
+                                                                            changedLocalNames + LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", MessageBoxButtonEnum.None,
                                                                            LocalSetting.GetLanguageResources("Btn_Msg_OK"), LocalSetting.GetLanguageResources("Btn_Msg_Cancel")))
                                                             {
                                                                 return;
@@ -4560,7 +4558,7 @@ namespace TordaZa.View.PageView
         /// <returns></returns>
         private long GetSumFileSize(List<FileListContent> fileLists, FilePath filePath, string objectNum)
         {
-            long iTotalCount = 0;
+            long totalSize = 0;
             try
             {
                 // Folders are listed from the server and summed recursively, so there is one call
@@ -4570,28 +4568,28 @@ namespace TordaZa.View.PageView
                 {
                     if (FileTypeEnum.file.ToString() == item.type)
                     {
-                        iTotalCount += (long)item.size;
+                        totalSize += (long)item.size;
                     }
                     if (FileTypeEnum.dir.ToString() == item.type)
                     {
                         FilePath filePathNew = this.GetPathData(filePath, objectNum, item.type, item.parent_object_num);
                         PathViewModel pathView = new PathViewModel() { ParentPathData = filePathNew, ObjectNum = item.object_num, ObjectName = item.name };
                         // Nested listings always use the "home" branch.
-                        FilelistResultModel filelistResult = APIFunc.GetFilelist(pathView, this._target, new FileListPageCondition(), "home", "-1");
+                        FilelistResultModel filelistResult = APIFunc.GetFilelist(pathView, this._target, new FileListPageCondition(), FileScopeEnum.home.ToString(), "-1");
                         if (filelistResult != null)
                         {
                             if (filelistResult.access_status.success)
                             {
                                 if (filelistResult.filelist != null && filelistResult.filelist.content != null && filelistResult.filelist.content.Count > 0)
                                 {
-                                    long iCount = this.GetSumFileSize(filelistResult.filelist.content, filelistResult.path, item.object_num);
-                                    if (iCount == -1)
+                                    long subTotalSize = this.GetSumFileSize(filelistResult.filelist.content, filelistResult.path, item.object_num);
+                                    if (subTotalSize == -1)
                                     {
                                         return -1;
                                     }
                                     else
                                     {
-                                        iTotalCount += iCount;
+                                        totalSize += subTotalSize;
                                     }
                                 }
                             }
@@ -4619,7 +4617,7 @@ namespace TordaZa.View.PageView
             {
                 LogUtil.Error(e);
             }
-            return iTotalCount;
+            return totalSize;
         }
 
         private async void DownloadFiles(List<FileListContent> fileLists, FilePath filePath, string objectNum, string destPath)
@@ -4686,7 +4684,7 @@ namespace TordaZa.View.PageView
                             LogUtil.Error(new InvalidOperationException("Folder name resolves outside the download folder: " + item.name));
                             continue;
                         }
-                        FilelistResultModel filelistResult = APIFunc.GetFilelist(new PathViewModel() { ParentPathData = filePathNew, ObjectNum = item.object_num, ObjectName = item.name }, this._target, new FileListPageCondition(), "home", "-1");
+                        FilelistResultModel filelistResult = APIFunc.GetFilelist(new PathViewModel() { ParentPathData = filePathNew, ObjectNum = item.object_num, ObjectName = item.name }, this._target, new FileListPageCondition(), FileScopeEnum.home.ToString(), "-1");
                         if (filelistResult != null && filelistResult.filelist != null && filelistResult.filelist.content != null && filelistResult.filelist.content.Count > 0)
                         {
                             // The recursion passes the server's path for this folder and the
@@ -5024,7 +5022,7 @@ namespace TordaZa.View.PageView
                                 LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_FirstLevel_ForbidUpload"), true);
                                 return;
                             }
-                            if (1 == this._fileView.Access)
+                            if ((int)AccessEnum.ReadOnly == this._fileView.Access)
                             {
                                 LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_ReadOnly_ForbidUpload"), true);
                                 return;
@@ -5090,7 +5088,7 @@ namespace TordaZa.View.PageView
                                     // "B" gives "/A/B/", and the folder's object_num is appended
                                     // to the numbers.
                                     string pathNameTemp = this._fileView.PathData.path_name + file.name + "/";
-                                    this.MoveFile(this._fileListsMove.Cast<FileListContent>().ToList(), pathNumTemp.ToArray(), pathNameTemp);
+                                    this.MoveFile(this._fileListsMove.ToList(), pathNumTemp.ToArray(), pathNameTemp);
                                     return;
                                 }
                             }
@@ -5193,7 +5191,7 @@ namespace TordaZa.View.PageView
                     {
                         // The dialog is shown on the UI thread, and the list reloads after it
                         // closes.
-                        FilesUploadWin filesUploadWin = new FilesUploadWin(filesDrop, pathView, this._target, 0);
+                        FilesUploadWin filesUploadWin = new FilesUploadWin(filesDrop, pathView, this._target, (int)UploadEnum.Waiting);
                         filesUploadWin.ShowDialog();
                         //Upload results refresh to current directory
                         this.RefreshClick(null);
