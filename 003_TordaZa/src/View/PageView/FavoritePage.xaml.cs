@@ -63,7 +63,7 @@ namespace TordaZa.View.PageView
         /// <summary>
         /// Refresh key of the load in progress, "" when idle.
         /// </summary>
-        private string _refreshNum = "";
+        private string _refreshKey = "";
         private SortDescription _sortDescription;
         /// <summary>
         /// Shared by the breadcrumb overflow handler and RenameFileView; while one runs, the other
@@ -233,14 +233,14 @@ namespace TordaZa.View.PageView
         {
             // Loads one page of favorites for pathView and updates the list, footer, breadcrumb
             // and tree; history too when isRecordPath is true. A call for the folder already
-            // loading returns here, because its refresh key stays in _refreshNum until the finally
+            // loading returns here, because its refresh key stays in _refreshKey until the finally
             // block clears it. A page button pressed during such a load therefore does not reload.
             string refreshKey = GetRefressKey(pathView);
-            if (refreshKey == _refreshNum)
+            if (refreshKey == _refreshKey)
             {
                 return;
             }
-            _refreshNum = refreshKey;
+            _refreshKey = refreshKey;
             // The tick count tags this call twice. It pairs ShowWaiting with CloseWaiting, and
             // stored in _refreshTicks it marks the newest request, so a slower, older response is
             // discarded after the await.
@@ -337,7 +337,7 @@ namespace TordaZa.View.PageView
                                 // scope as comma-separated ids, e.g. "12,15". Home and common are
                                 // kept apart because CheckVirus matches rows by scope as well as
                                 // id.
-                                if ("1" == file.virus_result)
+                                if (((int)VirusResultEnum.Checking).ToString() == file.virus_result)
                                 {
                                     if (FileScopeEnum.home.ToString().Equals(file.scope))
                                     {
@@ -441,7 +441,7 @@ namespace TordaZa.View.PageView
             finally
             {
                 // Clearing the key lets the same folder be loaded again by the next call.
-                _refreshNum = "";
+                _refreshKey = "";
                 LocalSetting.CloseWaiting(tagShow);
             }
         }
@@ -592,7 +592,7 @@ namespace TordaZa.View.PageView
                         string objectNumStrNew = "";
                         foreach (var fileVirus in fileViruscheckStatusResult.file)
                         {
-                            if ("1".Equals(fileVirus.virus_result))
+                            if (((int)VirusResultEnum.Checking).ToString().Equals(fileVirus.virus_result))
                             {
                                 objectNumStrNew += string.IsNullOrEmpty(objectNumStrNew) ? fileVirus.object_num : "," + fileVirus.object_num;
                             }
@@ -1347,7 +1347,7 @@ namespace TordaZa.View.PageView
                 }
                 // Locked rows (lock_status "1") and rows with dw_lock 1 are refused before the
                 // virus check.
-                if ("1".ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
+                if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
                 {
                     LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true, 3000);
                     return;
@@ -1428,11 +1428,11 @@ namespace TordaZa.View.PageView
             // Returns false and shows a toast for virus_result "1" (scan in progress) or "3"
             // (virus found). Any other value, null included, allows the action.
             bool isOpen = false;
-            if ("1".ToString() == virus_result)
+            if (((int)VirusResultEnum.Checking).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_VirusChecking").ToString(), true, 3000);
             }
-            else if ("3".ToString() == virus_result)
+            else if (((int)VirusResultEnum.Virus).ToString() == virus_result)
             {
                 LocalSetting.ToastMessageShow(this.FindResource("Msg_IsVirusFile").ToString(), true, 3000);
             }
@@ -1511,14 +1511,13 @@ namespace TordaZa.View.PageView
                 if (fileListContent != null && VirusCheckStatus(fileListContent.virus_result))
                 {
                     FileListContent file = LocalSetting.CopyFileListContent(fileListContent);
-                    Window tagetWin = LocalSetting.MainWind;
                     View.WinView.OfflineFolderDialog offlineFolderDialog = new View.WinView.OfflineFolderDialog(file.object_num, file.name, file.scope, file.type);
-                    offlineFolderDialog.Owner = tagetWin;
+                    offlineFolderDialog.Owner = LocalSetting.MainWind;
                     if (true == offlineFolderDialog.ShowDialog())
                     {
                         // An offline entry with change_status "4" or "5" asks for confirmation
                         // first, and cancelling aborts the download.
-                        if ("4".ToString() == offlineFolderDialog.OfflineFolderInfo.change_status || "5".ToString() == offlineFolderDialog.OfflineFolderInfo.change_status)
+                        if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == offlineFolderDialog.OfflineFolderInfo.change_status)
                         {
                             if (!LocalSetting.MessageBoxCustomShow(LocalSetting.MainWind, LocalSetting.GetLanguageResources("Offline_LocalChangedTip"), "", View.WinView.MessageBoxButtonEnum.None, LocalSetting.GetLanguageResources("Btn_Msg_OK"), LocalSetting.GetLanguageResources("Btn_Msg_Cancel")))
                             {
@@ -1710,12 +1709,12 @@ namespace TordaZa.View.PageView
                         {
                             return;
                         }
-                        if ("1".ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
+                        if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
                         {
                             LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true, 3000);
                             return;
                         }
-                        if (fileListContent.delete_flag == 1)
+                        if (fileListContent.delete_flag == (int)WebAPIHelper.FileDeleteStatusEnum.Deleted)
                         {
                             return;
                         }
@@ -1845,7 +1844,7 @@ namespace TordaZa.View.PageView
                                 LocalSetting.ToastMessageShow(shareWin._dilogResult, false, 3000);
                                 // The list is reloaded only when the row's share_flag was "3" or
                                 // "0"; other rows keep their current data.
-                                if ("3".ToString() == fileListContent.share_flag || "0".ToString() == fileListContent.share_flag)
+                                if (((int)ShareFlagEnum.NoShare).ToString() == fileListContent.share_flag || ((int)ShareFlagEnum.None).ToString() == fileListContent.share_flag)
                                 {
                                     RefreshClick(null);
                                 }
@@ -1896,11 +1895,11 @@ namespace TordaZa.View.PageView
                     {
                         fileLists.Add(fileListContent);
                     }
-                    if ("1".ToString() == fileListContent.virus_result)
+                    if (((int)VirusResultEnum.Checking).ToString() == fileListContent.virus_result)
                     {
                         notice.Add(this.FindResource("Msg_VirusChecking").ToString());
                     }
-                    else if ("3".ToString() == fileListContent.virus_result)
+                    else if (((int)VirusResultEnum.Virus).ToString() == fileListContent.virus_result)
                     {
                         notice.Add(this.FindResource("Msg_IsVirusFile").ToString());
                     }
@@ -2015,9 +2014,8 @@ namespace TordaZa.View.PageView
                 if (fileListContent != null && VirusCheckStatus(fileListContent.virus_result))
                 {
                     LocalSetting.ShowWaiting(tagShow);
-                    PathViewModel pathView = _pathView;
                     View.WinView.FileVersion fileVersion = new View.WinView.FileVersion(
-                        pathView,
+                        _pathView,
                         fileListContent,
                         fileListContent.scope,
                         FileScopeEnum.favorite.ToString());
@@ -2483,7 +2481,7 @@ namespace TordaZa.View.PageView
         private bool UnCheckingOrVirus(string virusResult)
         {
             // Same rule as VirusCheckStatus without the toast, for menu states and bulk checks.
-            if ("1".ToString() != virusResult && "3".ToString() != virusResult)
+            if (((int)VirusResultEnum.Checking).ToString() != virusResult && ((int)VirusResultEnum.Virus).ToString() != virusResult)
             {
                 return true;
             }
@@ -2630,8 +2628,7 @@ namespace TordaZa.View.PageView
                                 case "OpenCommand":
                                     item.Visibility = Visibility.Visible;
                                     {
-                                        int lockStatus = 1;
-                                        if (lockStatus.ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
+                                        if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
                                         {
                                             item.IsEnabled = false;
                                             item.Opacity = 0.4;
@@ -2648,8 +2645,7 @@ namespace TordaZa.View.PageView
                                     {
                                         item.Visibility = Visibility.Visible;
                                         {
-                                            int lockStatus = 1;
-                                            if (lockStatus.ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
+                                            if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
                                             {
                                                 item.IsEnabled = false;
                                                 item.Opacity = 0.4;
@@ -2670,10 +2666,9 @@ namespace TordaZa.View.PageView
                                     item.Visibility = Visibility.Visible;
                                     // Rename needs access 2 and a row that is neither locked,
                                     // download-locked, scanning nor infected.
-                                    if (2 == fileListContent.access)
+                                    if ((int)AccessEnum.ReadWrite == fileListContent.access)
                                     {
-                                        int lockStatus = 1;
-                                        if (!lockStatus.ToString().Equals(fileListContent.lock_status) && 1 != fileListContent.dw_lock && UnCheckingOrVirus(fileListContent.virus_result))
+                                        if (!((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) && 1 != fileListContent.dw_lock && UnCheckingOrVirus(fileListContent.virus_result))
                                         {
                                             item.IsEnabled = true;
                                             item.Opacity = 1;
@@ -2719,8 +2714,7 @@ namespace TordaZa.View.PageView
                                         if (FileTypeEnum.file.ToString().Equals(fileListContent.type))
                                         {
                                             item.Visibility = Visibility.Visible;
-                                            int lockStatus = 1;
-                                            if (lockStatus.ToString().Equals(fileListContent.lock_status) && UnCheckingOrVirus(fileListContent.virus_result))
+                                            if (((int)LockStatusEnum.Lock).ToString().Equals(fileListContent.lock_status) && UnCheckingOrVirus(fileListContent.virus_result))
                                             {
                                                 item.IsEnabled = true;
                                                 item.Opacity = 1;
@@ -2802,8 +2796,7 @@ namespace TordaZa.View.PageView
                                     {
                                         item.Visibility = Visibility.Visible;
                                         {
-                                            int lockStatus = 1;
-                                            if (lockStatus.ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
+                                            if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock || !UnCheckingOrVirus(fileListContent.virus_result))
                                             {
                                                 item.IsEnabled = false;
                                                 item.Opacity = 0.4;
@@ -2912,7 +2905,7 @@ namespace TordaZa.View.PageView
                         {
                             isCommon++;
                         }
-                        if ("1".ToString() == fileListContent.lock_status)
+                        if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status)
                         {
                             isLock++;
                         }
@@ -3071,7 +3064,7 @@ namespace TordaZa.View.PageView
                 FileListContent fileListContent = ((ListViewItem)sender).DataContext as FileListContent;
                 // The clicked row becomes the selection because OpenClick acts on SelectedItem.
                 lv_favorite.SelectedItem = fileListContent;
-                if ("1".ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
+                if (((int)LockStatusEnum.Lock).ToString() == fileListContent.lock_status || 1 == fileListContent.dw_lock)
                 {
                     LocalSetting.ToastMessageShow(LocalSetting.GetLanguageResources("Msg_Locked"), true, 3000);
                     return;
@@ -3188,7 +3181,7 @@ namespace TordaZa.View.PageView
             {
                 // Covers rows realized while already in edit mode, which raise no visibility
                 // change.
-                if ((Visibility)((TextBox)sender).Visibility == Visibility.Visible)
+                if (((TextBox)sender).Visibility == Visibility.Visible)
                 {
                     ((TextBox)sender).Focus();
                     ((TextBox)sender).SelectAll();
@@ -3219,7 +3212,7 @@ namespace TordaZa.View.PageView
                     if (listViewItem != null)
                     {
                         FileListContent fileListContent = listViewItem.DataContext as FileListContent;
-                        if (fileListContent != null && (Visibility)textBox.Visibility == Visibility.Visible)
+                        if (fileListContent != null && textBox.Visibility == Visibility.Visible)
                         {
                             fileListContent.EditNameTag = 0;
                             textBox.Text = "";
@@ -3734,7 +3727,7 @@ namespace TordaZa.View.PageView
                                                                         // for a key.
                                                                         file.EditFileName = dataRows[0]["key_file"].ToString();
                                                                         // 本地状态
-                                                                        if ("4".ToString() == dataRows[0]["change_status"].ToString() || "5".ToString() == dataRows[0]["change_status"].ToString())
+                                                                        if (((int)OfflineChangeStatusEnum.LocalChanged).ToString() == dataRows[0]["change_status"].ToString() || ((int)OfflineChangeStatusEnum.AllChanged).ToString() == dataRows[0]["change_status"].ToString())
                                                                         {
                                                                             // Stored files whose change_status is "4" or "5" are
                                                                             // listed one per line in the confirmation below, and

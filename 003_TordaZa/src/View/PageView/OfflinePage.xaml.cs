@@ -161,7 +161,7 @@ namespace TordaZa.View.PageView
                     return;
                 }
                 // The list is cleared before the key is checked. A non-numeric key leaves an empty
-                // list bound at 484.
+                // list bound in the else branch at the end of the try block.
                 _offlineView.OfflineFileInfoData.Clear();
                 if (int.TryParse(keyFolder, out int parentKey))
                 {
@@ -428,12 +428,11 @@ namespace TordaZa.View.PageView
         {
             try
             {
-                string nodeKey = keyFolder;
                 // Loading the same folder again adds no entry, so a refresh does not grow the
                 // history.
-                if (_curPathNode.NodeKey != nodeKey)
+                if (_curPathNode.NodeKey != keyFolder)
                 {
-                    DoublyLinkedListPathNode node = new DoublyLinkedListPathNode() { NodeKey = nodeKey };
+                    DoublyLinkedListPathNode node = new DoublyLinkedListPathNode() { NodeKey = keyFolder };
                     // Linking the new node replaces the old NextNode. The forward entries past the
                     // current point are dropped, as in a browser.
                     _curPathNode.NextNode = node;
@@ -798,19 +797,19 @@ namespace TordaZa.View.PageView
                             // Only queue entries with DownloadType 2 can make a folder busy. A
                             // null dictionary, an empty dictionary or an empty folder list gives
                             // false, and so does an exception.
-                            List<DownloadItemModel> offlineUploadList = LocalSetting.DownloadOrderedDict.Values.Cast<DownloadItemModel>().Where(x => x.DownloadType == 2).ToList();
-                            if (offlineUploadList != null && offlineUploadList.Count > 0)
+                            List<DownloadItemModel> offlineDownloadList = LocalSetting.DownloadOrderedDict.Values.Cast<DownloadItemModel>().Where(x => x.DownloadType == (int)DownloadTypeEnum.Offline).ToList();
+                            if (offlineDownloadList != null && offlineDownloadList.Count > 0)
                             {
-                                for (int i = 0; i < offlineUploadList.Count; i++)
+                                for (int i = 0; i < offlineDownloadList.Count; i++)
                                 {
-                                    if (offlineUploadList[i].OfflineFileInfo != null)
+                                    if (offlineDownloadList[i].OfflineFileInfo != null)
                                     {
                                         // Both sides end with a comma so that keys match whole.
                                         // For folder 12 under "R,5", the prefix is "R,5,12,". It
                                         // matches an item at "R,5,12,30," but not one at
                                         // "R,5,123,". Items at any depth inside the folder count,
                                         // but the folder's own entry does not.
-                                        string uploadItemPath = offlineUploadList[i].OfflineFileInfo.local_path_num + ",";
+                                        string uploadItemPath = offlineDownloadList[i].OfflineFileInfo.local_path_num + ",";
                                         string offlineFolderPath = offlineFolder.local_path_num + "," + offlineFolder.key_file.ToString() + ",";
                                         if (uploadItemPath.StartsWith(offlineFolderPath))
                                         {
@@ -1691,7 +1690,7 @@ namespace TordaZa.View.PageView
                 {
                     // The deletion happens only after DeleteWin returns DialogResult true. The
                     // clipboard is emptied so deleted items cannot be pasted.
-                    DeleteWin deleteWin = new DeleteWin("myFolder");
+                    DeleteWin deleteWin = new DeleteWin(FunctionPageEnum.myFolder.ToString());
                     deleteWin.Owner = LocalSetting.MainWind;
                     deleteWin.ShowDialog();
                     if (deleteWin.DialogResult == true)
@@ -1912,7 +1911,7 @@ namespace TordaZa.View.PageView
                         }
                         else
                         {
-                            if ((localFileGet ? dtFile.Rows[0]["access"].ToString() : offlineFileInfo.access) == 1.ToString())
+                            if ((localFileGet ? dtFile.Rows[0]["access"].ToString() : offlineFileInfo.access) == ((int)AccessEnum.ReadOnly).ToString())
                             {
                                 offlineFileInfoWin.txb_FilePermission.Text = GetLangResource("Msg_ReadOnly").ToString();
                             }
@@ -2057,7 +2056,7 @@ namespace TordaZa.View.PageView
                                 {
                                     // The count starts with every entry the server returned. Rows
                                     // the server left out but whose local time differs from the
-                                    // server time are added at 2129.
+                                    // server time are added in the else branch below.
                                     syncListCount += fileListResult.file_list.Count;
                                     foreach (DataRow dr in dtOfflineFile.Rows)
                                     {
@@ -2070,7 +2069,7 @@ namespace TordaZa.View.PageView
                                             && x.object_num == dr["object_num"].ToString()).ToList();
                                         if (filesSyncLists.Count > 0)
                                         {
-                                            if (4.ToString() == filesSyncLists[0].change)
+                                            if (((int)ServerChangeEnum.UnChanged).ToString() == filesSyncLists[0].change)
                                             {
                                                 // For server change 4 the result depends only on
                                                 // local edits. For example, local_update_time
@@ -2079,11 +2078,11 @@ namespace TordaZa.View.PageView
                                                 // give 0.
                                                 if (dr["local_update_time"].ToString() != dr["update_time"].ToString())
                                                 {
-                                                    changeStatus = 4;
+                                                    changeStatus = (int)OfflineChangeStatusEnum.LocalChanged;
                                                 }
                                                 else
                                                 {
-                                                    changeStatus = 0;
+                                                    changeStatus = (int)OfflineChangeStatusEnum.None;
                                                 }
                                                 // The row is written only when the status differs,
                                                 // so a second sync with no changes makes no writes.
@@ -2092,35 +2091,35 @@ namespace TordaZa.View.PageView
                                                     SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), changeStatus.ToString());
                                                 }
                                             }
-                                            else if (3.ToString() == filesSyncLists[0].change)
+                                            else if (((int)ServerChangeEnum.Changed).ToString() == filesSyncLists[0].change)
                                             {
                                                 // For server change 3, a local edit raises the
                                                 // status to 5 and no local edit keeps it at 3.
                                                 if (dr["local_update_time"].ToString() != dr["update_time"].ToString())
                                                 {
-                                                    changeStatus = 5;
+                                                    changeStatus = (int)OfflineChangeStatusEnum.AllChanged;
                                                 }
                                                 else
                                                 {
-                                                    changeStatus = 3;
+                                                    changeStatus = (int)OfflineChangeStatusEnum.ServerChanged;
                                                 }
                                                 if (changeStatus.ToString() != dr["change_status"].ToString())
                                                 {
                                                     SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), changeStatus.ToString());
                                                 }
                                             }
-                                            else if (2.ToString() == filesSyncLists[0].change)
+                                            else if (((int)ServerChangeEnum.NoAccess).ToString() == filesSyncLists[0].change)
                                             {
-                                                if (2.ToString() != dr["change_status"].ToString())
+                                                if (((int)OfflineChangeStatusEnum.ServerNoAccess).ToString() != dr["change_status"].ToString())
                                                 {
-                                                    SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), 2.ToString());
+                                                    SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), ((int)OfflineChangeStatusEnum.ServerNoAccess).ToString());
                                                 }
                                             }
-                                            else if (1.ToString() == filesSyncLists[0].change)
+                                            else if (((int)ServerChangeEnum.Deleted).ToString() == filesSyncLists[0].change)
                                             {
-                                                if (1.ToString() != dr["change_status"].ToString())
+                                                if (((int)OfflineChangeStatusEnum.ServerDeleted).ToString() != dr["change_status"].ToString())
                                                 {
-                                                    SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), 1.ToString());
+                                                    SQLiteUtil.UpdateTbOfflineFileChangeStatus(int.Parse(dr["key_file"].ToString()), ((int)OfflineChangeStatusEnum.ServerDeleted).ToString());
                                                 }
                                             }
 
@@ -2133,11 +2132,11 @@ namespace TordaZa.View.PageView
                                             if (dr["local_update_time"].ToString() != dr["update_time"].ToString())
                                             {
                                                 syncListCount += 1;
-                                                changeStatus = 4;
+                                                changeStatus = (int)OfflineChangeStatusEnum.LocalChanged;
                                             }
                                             else
                                             {
-                                                changeStatus = 0;
+                                                changeStatus = (int)OfflineChangeStatusEnum.None;
                                             }
                                             if (changeStatus.ToString() != dr["change_status"].ToString())
                                             {
@@ -2328,7 +2327,7 @@ namespace TordaZa.View.PageView
                         offlineFileInfo.update_time = offlineFileInfo.local_update_time;
                         offlineFileInfo.download_time = timeNow;
 
-                        bool lbnDirectory = false;
+                        bool isCreateFolder = false;
                         int createResult = 0;
                         // The pool task only hands the body back to the UI thread through Invoke.
                         // All of the work below, including the 200 ms sleep, runs on the UI
@@ -2371,7 +2370,7 @@ namespace TordaZa.View.PageView
                                         try
                                         {
                                             Directory.CreateDirectory(folderFullPath);
-                                            lbnDirectory = true;
+                                            isCreateFolder = true;
                                         }
                                         catch (Exception ex)
                                         {
@@ -2380,10 +2379,10 @@ namespace TordaZa.View.PageView
                                     }
                                     else
                                     {
-                                        lbnDirectory = true;
+                                        isCreateFolder = true;
                                     }
 
-                                    if (lbnDirectory)
+                                    if (isCreateFolder)
                                     {
                                         createResult = SQLiteUtil.InsertTbOfflineFile(offlineFileInfo);
                                         if (createResult > 0)
@@ -2547,9 +2546,9 @@ namespace TordaZa.View.PageView
                                 if (Directory.Exists(locaSource))
                                 {
                                     //親ディレクトリ存在するかどうか判断する
-                                    DirectoryInfo dtRror = new DirectoryInfo(locaSource);
+                                    DirectoryInfo dataDirParent = new DirectoryInfo(locaSource);
                                     //親ディレクトリが存在しない場合、直接戻る。
-                                    if (dtRror.Parent == null)
+                                    if (dataDirParent.Parent == null)
                                     {
                                         return;
                                     }
@@ -2579,13 +2578,13 @@ namespace TordaZa.View.PageView
                             string change_status = offlineFileInfo.change_status;
                             // Renaming a file counts as a local edit. Status 0 becomes 4, status 3
                             // becomes 5, and any other status is kept.
-                            if (0.ToString() == offlineFileInfo.change_status)
+                            if (((int)OfflineChangeStatusEnum.None).ToString() == offlineFileInfo.change_status)
                             {
-                                change_status = 4.ToString();
+                                change_status = ((int)OfflineChangeStatusEnum.LocalChanged).ToString();
                             }
-                            else if (3.ToString() == offlineFileInfo.change_status)
+                            else if (((int)OfflineChangeStatusEnum.ServerChanged).ToString() == offlineFileInfo.change_status)
                             {
-                                change_status = 5.ToString();
+                                change_status = ((int)OfflineChangeStatusEnum.AllChanged).ToString();
                             }
 
                             SQLiteUtil.UpdateTbOfflineFilePath(offlineFileInfo.key_file, offlineFileInfo.parent_key, offlineFileInfo.local_path_num, changeName, offlineFileInfo.local_path_name, local_update_time, change_status);
@@ -3640,7 +3639,7 @@ namespace TordaZa.View.PageView
                         // their original order.
                         for (int i = 0; i < itemsCount; i++)
                         {
-                            if (LocalSetting.MainWind.FilesDownloadItem.DownloadItemList[i].DownloadSort == 1)
+                            if (LocalSetting.MainWind.FilesDownloadItem.DownloadItemList[i].DownloadSort == (int)DownloadSortEnum.InProgress)
                             {
                                 break;
                             }
@@ -3653,7 +3652,7 @@ namespace TordaZa.View.PageView
                         foreach (DownloadItemModel downloadItem in downloadItemList)
                         {
                             //ListViewアップ順にリフレッシュして、アップは先頭に並ぶ
-                            downloadItem.DownloadSort = 1;
+                            downloadItem.DownloadSort = (int)DownloadSortEnum.InProgress;
                             if (!LocalSetting.MainWind.FilesDownloadItem.DownloadItemList.Contains(downloadItem))
                             {
                                 LocalSetting.MainWind.FilesDownloadItem.DownloadItemList.Insert(insertIndex, downloadItem);
@@ -3700,7 +3699,7 @@ namespace TordaZa.View.PageView
                     OfflineFileInfo = null,
                     ObjectNum = offlineFileInfo.key_file.ToString() + "_" + offlineFileInfo.object_num,
                     Version = "0",
-                    DownloadType = 3,
+                    DownloadType = (int)DownloadTypeEnum.OfflineDownload,
                     FileDownloadPath = destinationPath,
                     FileName = downloadName,
                     FileName_Show = downloadName,
@@ -3839,7 +3838,7 @@ namespace TordaZa.View.PageView
                             OfflineFileInfoModel offlineFileInfo = item.DataContext as OfflineFileInfoModel;
                             if (offlineFileInfo != null && offlineFileInfo.type == FileTypeEnum.dir.ToString() && !_fileListsMove.Contains(offlineFileInfo))
                             {
-                                MoveFile(_fileListsMove.Cast<OfflineFileInfoModel>().ToList(), offlineFileInfo.key_file);
+                                MoveFile(_fileListsMove.ToList(), offlineFileInfo.key_file);
                                 item.Background = new SolidColorBrush(Colors.Transparent);
                                 return;
                             }
