@@ -1107,7 +1107,7 @@ namespace TordaZa.View.PageView
                     FilesGetRequest = filesBackupRequest,
                     ObjectNum = fileListContent.object_num,
                     Version = "0",
-                    DownloadType = 0,
+                    DownloadType = (int)DownloadTypeEnum.Download,
                     FileDownloadPath = Path.Combine(LocalSetting.LocalFileCache, LocalSetting.LocalFileCacheDir, "backup", fileListContent.object_num),
                     FileName = fileListContent.name,
                     FileName_Show = fileListContent.name,

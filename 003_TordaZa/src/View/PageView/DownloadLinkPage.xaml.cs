@@ -59,7 +59,7 @@ namespace TordaZa.View.PageView
 			try
 			{
 				// 非管理员画面不展示
-				if (2 == LocalSetting.LoginUserInfo.user_level || 3 == LocalSetting.LoginUserInfo.user_level)
+				if ((int)UserLevelEnum.User == LocalSetting.LoginUserInfo.user_level || (int)UserLevelEnum.CustomUser == LocalSetting.LoginUserInfo.user_level)
 				{
 					// MailSender
 					 grid_DownloadLink.Columns.RemoveAt(0);
@@ -1049,7 +1049,7 @@ namespace TordaZa.View.PageView
 				GridView gridView = lv_downloadink.View as GridView;
 				// Same level test as the constructor, so these branches match the 6- and 7-column
 				// layouts.
-				if (2 == LocalSetting.LoginUserInfo.user_level || 3 == LocalSetting.LoginUserInfo.user_level)
+				if ((int)UserLevelEnum.User == LocalSetting.LoginUserInfo.user_level || (int)UserLevelEnum.CustomUser == LocalSetting.LoginUserInfo.user_level)
 				{
 					for (int i = 0; i < gridView.Columns.Count; i++)
 					{

@@ -435,7 +435,7 @@ namespace TordaZa.View.PageView
                                 this._shareListData.Add(sl);
 
                                 // 説明：ウイルス検出データ4、ウイルス検査結果は1（検出結果は判証のみ） Create Date：20180903
-                                if ((1.ToString()) == sl.virus_result)
+                                if (((int)VirusResultEnum.Checking).ToString() == sl.virus_result)
                                 {
                                     objectNumStr += String.IsNullOrEmpty(objectNumStr) ? sl.object_num : "," + sl.object_num;
                                 }
@@ -647,7 +647,7 @@ namespace TordaZa.View.PageView
                                 }
                                 this._fileListData.Add(cf);
                                 // 説明：ウイルスチェック結果4、ウイルスチェック結果1（検出結果は判証のみ）Create Date：20180904
-                                if ((1.ToString()) == cf.virus_result)
+                                if (((int)VirusResultEnum.Checking).ToString() == cf.virus_result)
                                 {
                                     // Same collection rule as for the share list.
                                     objectNumStr += String.IsNullOrEmpty(objectNumStr) ? cf.object_num : "," + cf.object_num;
@@ -795,7 +795,7 @@ namespace TordaZa.View.PageView
 
                         foreach (FileViruscheckStatus fileViruscheckStatus in fileViruscheckStatusResult.file)
                         {
-                            if ((1.ToString()) == fileViruscheckStatus.virus_result)
+                            if (((int)VirusResultEnum.Checking).ToString() == fileViruscheckStatus.virus_result)
                             {
                                 newObjectNumStr += String.IsNullOrEmpty(newObjectNumStr)
                                     ? fileViruscheckStatus.object_num
@@ -2832,17 +2832,17 @@ namespace TordaZa.View.PageView
                                     }
                                     else
                                     {
-                                        foreach (FileListContent fSlContent in this.lv_shareList.SelectedItems)
+                                        foreach (FileListContent flContent in this.lv_shareList.SelectedItems)
                                         {
-                                            if (!UnCheckingOrVirus(fSlContent?.virus_result))
+                                            if (!UnCheckingOrVirus(flContent?.virus_result))
                                             {
                                                 checkFlag = false;
                                                 break;
                                             }
                                             //説明：共有者の情報を追加する：20181026
-                                            fromUserNumSet.Add(fSlContent.from_user_num);
+                                            fromUserNumSet.Add(flContent.from_user_num);
 
-                                            if (((int)NoShareFlagEnum.Yes).ToString() != fSlContent.share_flag)
+                                            if (((int)NoShareFlagEnum.Yes).ToString() != flContent.share_flag)
                                             {
                                                 isShare = false;
                                                 break;
@@ -3201,8 +3201,7 @@ namespace TordaZa.View.PageView
                                         {
                                             foreach (FileListContent item in selectItems)
                                             {
-                                                FileListContent fileContent = item;
-                                                fileContent.scope = FileScopeEnum.home.ToString();
+                                                item.scope = FileScopeEnum.home.ToString();
                                                 this._fileListsMove.Add(item);
                                             }
                                         }
@@ -4012,16 +4011,16 @@ namespace TordaZa.View.PageView
             try
             {
                 bool rtnFolder = false;
-                string strNewID = LocalSetting.GetOfflineFullPath(offlineFileInfo.local_path_name, offlineFileInfo.local_name);
+                string folderPath = LocalSetting.GetOfflineFullPath(offlineFileInfo.local_path_name, offlineFileInfo.local_name);
                 // An existing directory counts as created. The record is inserted and then read
                 // back to obtain its key_file; null is returned when either step fails. Directory
                 // errors are shown through the page's dispatcher because this runs on a pool
                 // thread.
-                if (!Directory.Exists(strNewID))
+                if (!Directory.Exists(folderPath))
                 {
                     try
                     {
-                        Directory.CreateDirectory(strNewID);
+                        Directory.CreateDirectory(folderPath);
                         rtnFolder = true;
                     }
                     catch (Exception ex)

@@ -633,9 +633,6 @@ namespace TordaZa.View.PageView
         /// </summary>
         private void RecycleRestore()
         {
-            //重複する場合返却コード
-            int codeSameName = 42204;
-            int codeSameNameMerge = 42210;
             // Only one item is restored. SelectedItem is the first selection, and the context menu
             // disables restore when more than one row is selected.
             FileListContent fileListContent = this.lv_file.SelectedItem as FileListContent;
@@ -666,8 +663,8 @@ namespace TordaZa.View.PageView
                             else
                             {
                                 //リサイクルファイル復元・同じ名称がある場合処理
-                                if (codeSameName == DispositionFileResult.access_status.code ||
-                                    codeSameNameMerge == DispositionFileResult.access_status.code)
+                                if ((int)WebAPIHelper.ResultCodeEnum.errorconflict == DispositionFileResult.access_status.code ||
+                                    (int)WebAPIHelper.ResultCodeEnum.errornotfind == DispositionFileResult.access_status.code)
                                 {
                                     if (APIFunc.RecycleRestoreCheck(DispositionFileResult, fileListContent, FileScopeEnum.recycle.ToString(), ""))
                                     {
