@@ -572,8 +572,8 @@ namespace TordaZa.View.WinView
                             CreateSucces.password = downloadLinkNewParameters.link_password;
                             CreateSucces.url = fileDownloadResult.content.url;
                             // Setting DialogResult closes a window opened with ShowDialog. A
-                            // failure at 790 also ends the dialog, and the caller reads
-                            // _dilogResult for the message.
+                            // failed request also ends the dialog (DialogResult = false below), and
+                            // the caller reads _dilogResult for the message.
                             this.DialogResult = true;
                             this.Close();
                         }
@@ -737,7 +737,7 @@ namespace TordaZa.View.WinView
                 if (e.Key == Key.Return && !string.IsNullOrWhiteSpace(this.txt_SendMailAddress.Text))
                 {
                     var mailResult = MailCheck(this.txt_SendMailAddress.Text, 1);
-                    var recipients = this.MailResultOperation(1, mailResult);
+                    this.MailResultOperation(1, mailResult);
                 }
             }
             catch (Exception ex)
@@ -757,7 +757,7 @@ namespace TordaZa.View.WinView
                 if (e.Key == Key.Return && !string.IsNullOrWhiteSpace(this.txt_NotifyMailAddress.Text))
                 {
                     var mailResult = MailCheck(this.txt_NotifyMailAddress.Text,2);
-                    var recipients = this.MailResultOperation(2, mailResult);
+                    this.MailResultOperation(2, mailResult);
                 }
             }
             catch (Exception ex)
@@ -989,7 +989,7 @@ namespace TordaZa.View.WinView
         {
             try
             {
-                EmailBtn str = null;
+                EmailBtn matchedBtn = null;
                 // Every child is assumed to be an EmailBtn. The last chip with a matching address
                 // is the one removed.
                 foreach (UIElement child in this.wrap_SendMailAddressConfirm.Children)
@@ -997,10 +997,10 @@ namespace TordaZa.View.WinView
                     EmailBtn emailBtn = child as EmailBtn;
                     if (emailBtn._emailCommand.Email.Equals(email))
                     {
-                        str = emailBtn;
+                        matchedBtn = emailBtn;
                     }
                 }
-                this.wrap_SendMailAddressConfirm.Children.Remove(str);
+                this.wrap_SendMailAddressConfirm.Children.Remove(matchedBtn);
             }
             catch (Exception ex)
             {
@@ -1015,16 +1015,16 @@ namespace TordaZa.View.WinView
         {
             try
             {
-                EmailBtn str = null;
+                EmailBtn matchedBtn = null;
                 foreach (UIElement child in this.wrap_NotifyMailAddressConfirm.Children)
                 {
                     EmailBtn emailBtn = child as EmailBtn;
                     if (emailBtn._emailCommand.Email.Equals(email))
                     {
-                        str = emailBtn;
+                        matchedBtn = emailBtn;
                     }
                 }
-                this.wrap_NotifyMailAddressConfirm.Children.Remove(str);
+                this.wrap_NotifyMailAddressConfirm.Children.Remove(matchedBtn);
             }
             catch (Exception ex)
             {
@@ -1203,7 +1203,7 @@ namespace TordaZa.View.WinView
             try
             {
                 System.Windows.Point point = e.GetPosition(this.lv_MailList);
-                HitTestResult hitTestResult = VisualTreeHelper.HitTest((Visual)this.lv_MailList, point);
+                HitTestResult hitTestResult = VisualTreeHelper.HitTest(this.lv_MailList, point);
                 // Hit-testing finds the item under the pointer because the click is taken in the
                 // preview phase, before the list selects anything.
                 if (hitTestResult == null)
@@ -1254,7 +1254,7 @@ namespace TordaZa.View.WinView
             try
             {
                 System.Windows.Point point = e.GetPosition(this.lv_NotifyMailList);
-                HitTestResult hitTestResult = VisualTreeHelper.HitTest((Visual)this.lv_NotifyMailList, point);
+                HitTestResult hitTestResult = VisualTreeHelper.HitTest(this.lv_NotifyMailList, point);
                 if (hitTestResult == null)
                     return;
                 if (CommonUtils.FindVisualParent<ScrollBar>(hitTestResult.VisualHit) != null)

@@ -72,9 +72,6 @@ namespace TordaZa.View.WinView
         /// <param name="e"></param>
         private async void Btn_signin_Click(object sender, RoutedEventArgs e)
         {
-            int m01 = 48001;
-            int m02 = 48003;
-
             string tagShow = DateTime.Now.Ticks.ToString();
             try
             {
@@ -130,7 +127,7 @@ namespace TordaZa.View.WinView
                         this.BlnResult = true;
                         this.Close();
                     }
-                    else if (m01 == result.access_status.code || m02 == result.access_status.code)
+                    else if ((int)WebAPIHelper.EmailInfoEnum.MailAddressIncorrect == result.access_status.code || (int)WebAPIHelper.EmailInfoEnum.MailAddressExists == result.access_status.code)
                     {
                         this.txb_MailAdressTip.Text = result.access_status.message;
                         this.txb_MailAdressTip.Visibility = Visibility.Visible;

@@ -534,7 +534,6 @@ namespace TordaZa.View.WinView
         /// <param name="e"></param>
         private async void DownloadLinkEditUpdate_Click(object sender, RoutedEventArgs e)
         {
-            int errCode = 42052;
             try
             {
                 // The whole window is disabled during the request so a second click cannot start
@@ -585,7 +584,7 @@ namespace TordaZa.View.WinView
                                 // server message as a red toast. Any other failure sets
                                 // DialogResult to false, which closes the dialog and leaves the
                                 // message in _dilogResult for the caller.
-                                if (errCode == resultModel.access_status.code)
+                                if ((int)WebAPIHelper.DownloadLinkEditEnum.PasswordError == resultModel.access_status.code)
                                 {
                                     ToastMessageShow(resultModel.access_status.message, true, 3000);
                                     return;
@@ -856,15 +855,15 @@ namespace TordaZa.View.WinView
                             {
                                 set.Add(emailBtn.email.Text.ToString());
                             }
-                            foreach(string conCte in result.correct_mail)
+                            foreach(string address in result.correct_mail)
                             {
-                                if (!set.Contains(conCte))
+                                if (!set.Contains(address))
                                 {
-                                    cSet.Add(conCte);
+                                    cSet.Add(address);
                                 }
                                 else
                                 {
-                                    correctMail += conCte + ",";
+                                    correctMail += address + ",";
                                 }
                             }
                             // The HashSet drops repeats within the result. For example, an
@@ -945,15 +944,15 @@ namespace TordaZa.View.WinView
                             {
                                 set.Add(emailBtn.email.Text.ToString());
                             }
-                            foreach (string conCte in result.correct_mail)
+                            foreach (string address in result.correct_mail)
                             {
-                                if (!set.Contains(conCte))
+                                if (!set.Contains(address))
                                 {
-                                    cSet.Add(conCte);
+                                    cSet.Add(address);
                                 }
                                 else
                                 {
-                                    correctMail += conCte + ",";
+                                    correctMail += address + ",";
                                 }
                             }
                             foreach (string str in cSet)
@@ -1027,9 +1026,9 @@ namespace TordaZa.View.WinView
             try
             {
                 EmailBtn emailBtn = null;
-                foreach (UIElement cPan in wrap_SendMailAddressConfirm.Children)
+                foreach (UIElement child in wrap_SendMailAddressConfirm.Children)
                 {
-                    EmailBtn control = cPan as EmailBtn;
+                    EmailBtn control = child as EmailBtn;
                     if (control._emailCommand.Email.Equals(email))
                     {
                         emailBtn = control;
@@ -1048,9 +1047,9 @@ namespace TordaZa.View.WinView
             try
             {
                 EmailBtn emailBtn = null;
-                foreach (UIElement cPan in wrap_NotifyMailAddressConfirm.Children)
+                foreach (UIElement child in wrap_NotifyMailAddressConfirm.Children)
                 {
-                    EmailBtn control = cPan as EmailBtn;
+                    EmailBtn control = child as EmailBtn;
                     if (control._emailCommand.Email.Equals(email))
                     {
                         emailBtn = control;
@@ -1682,12 +1681,12 @@ namespace TordaZa.View.WinView
         /// </summary>
         private void PART_TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox _txtMemo = sender as TextBox;
-            if (DateTime.TryParse(_txtMemo.Text.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime limitTime) && (limitTime.Date > DateTime.Now.Date.AddDays(-1) && limitTime.Date < new DateTime(2038, 1, 1)))
+            TextBox dateTextBox = sender as TextBox;
+            if (DateTime.TryParse(dateTextBox.Text.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime limitTime) && (limitTime.Date > DateTime.Now.Date.AddDays(-1) && limitTime.Date < new DateTime(2038, 1, 1)))
             {
                 date_EffectiveTime.SelectedDate = limitTime;
             }
-            else if (!string.IsNullOrEmpty(_txtMemo.Text.ToString()))
+            else if (!string.IsNullOrEmpty(dateTextBox.Text.ToString()))
             {
                 date_EffectiveTime.SelectedDate = DateTime.Now.AddMonths(1);
             }
