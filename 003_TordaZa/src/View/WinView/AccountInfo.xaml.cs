@@ -114,8 +114,7 @@ namespace TordaZa.View.WinView
                 {
                     // Runs the request off the UI thread. The await resumes on the UI thread, so
                     // the controls below can be set directly.
-                    var obj = await Task.Factory.StartNew(() => { return APIFunc.GetUserAccountInfo(); });
-                    userInfo = obj;
+                    userInfo = await Task.Factory.StartNew(() => { return APIFunc.GetUserAccountInfo(); });
                 }
 
                 if (userInfo != null && userInfo.access_status != null)
@@ -179,22 +178,22 @@ namespace TordaZa.View.WinView
             {
                 // Levels: 1 Manager, 2 User, 3 Custom user, 9 Super user. Other values check no
                 // radio. Only level 9 makes the smart device and operation controls editable.
-                if (1 == userInfo.user_level)
+                if ((int)UserLevelEnum.Manager == userInfo.user_level)
                 {
                     rad_Manager.IsChecked = true;
                 }
-                else if (2 == userInfo.user_level)
+                else if ((int)UserLevelEnum.User == userInfo.user_level)
                 {
                     rad_User.IsChecked = true;
                 }
-                else if (3 == userInfo.user_level)
+                else if ((int)UserLevelEnum.CustomUser == userInfo.user_level)
                 {
                     rad_CustomUser.IsChecked = true;
                     // Custom users see no capacity limit.
                     txt_CpacityLimitsTitle.Visibility = Visibility.Hidden;
                     txt_CpacityLimits.Visibility = Visibility.Hidden;
                 }
-                else if (9 == userInfo.user_level)
+                else if ((int)UserLevelEnum.SuperUser == userInfo.user_level)
                 {
                     // The Super user radio is collapsed in XAML and appears only for level 9.
                     rad_SuperUser.Visibility = Visibility.Visible;
@@ -207,7 +206,7 @@ namespace TordaZa.View.WinView
 
                 // When ad_ldap_evn_flag is set, the password fields and expiration date are hidden
                 // for every level except 9.
-                if (LocalSetting.LoginUserInfo.ad_ldap_evn_flag && (9 != userInfo.user_level))
+                if (LocalSetting.LoginUserInfo.ad_ldap_evn_flag && ((int)UserLevelEnum.SuperUser != userInfo.user_level))
                 {
                     txt_PasswordConfirmTitle.Visibility = Visibility.Hidden;
                     txt_PasswordTitle.Visibility = Visibility.Hidden;
@@ -325,23 +324,23 @@ namespace TordaZa.View.WinView
                     che_Print.IsChecked = true;
                 }
                 // A timeout outside 0, 30, 60, 90 and 120 keeps index 0 ("--"), so saving sends 0.
-                if (0 == userInfo.operation.timeout)
+                if ((int)OperationTimeout.Zero == userInfo.operation.timeout)
                 {
                     com_TimeLimit.SelectedIndex = 0;
                 }
-                else if (30 == userInfo.operation.timeout)
+                else if ((int)OperationTimeout.Thirty == userInfo.operation.timeout)
                 {
                     com_TimeLimit.SelectedIndex = 1;
                 }
-                else if (60 == userInfo.operation.timeout)
+                else if ((int)OperationTimeout.Sixty == userInfo.operation.timeout)
                 {
                     com_TimeLimit.SelectedIndex = 2;
                 }
-                else if (90 == userInfo.operation.timeout)
+                else if ((int)OperationTimeout.Ninety == userInfo.operation.timeout)
                 {
                     com_TimeLimit.SelectedIndex = 3;
                 }
-                else if (120 == userInfo.operation.timeout)
+                else if ((int)OperationTimeout.HundredTwenty == userInfo.operation.timeout)
                 {
                     com_TimeLimit.SelectedIndex = 4;
                 }
@@ -376,13 +375,13 @@ namespace TordaZa.View.WinView
         {
             this.lab_PasswordConfirmTip.Visibility = Visibility.Hidden;
             this.lab_PasswordTip.Visibility = Visibility.Hidden;
-            // Checks run only when password change is allowed. oldPassword holds the first box and
-            // newPassword holds the confirm box. Both empty means no change. One empty, a
+            // Checks run only when password change is allowed. password holds the first box and
+            // passwordConfirm holds the confirm box. Both empty means no change. One empty, a
             // mismatch, or leading or trailing spaces blocks the save.
             if (LocalSetting.LoginUserInfo.allow_password_modify)
             {
-                var oldPassword = txt_PassWord.Password;
-                var newPassword = txt_PassWordConfirm.Password;
+                var password = txt_PassWord.Password;
+                var passwordConfirm = txt_PassWordConfirm.Password;
                 //チ??? パス?ド??？場?
                 if (!string.IsNullOrEmpty(txt_PassWord.Password) && string.IsNullOrEmpty(txt_PassWordConfirm.Password))
                 {
@@ -403,7 +402,7 @@ namespace TordaZa.View.WinView
                 else if (!string.IsNullOrEmpty(txt_PassWord.Password) && !string.IsNullOrEmpty(txt_PassWordConfirm.Password))
                 {
                     //チ??? パス?ド??認パス?ド???ス不ー致??場?
-                    if (oldPassword != newPassword)
+                    if (password != passwordConfirm)
                     {
                         canUpdate = false;
                         this.lab_PasswordTip.Visibility = Visibility.Hidden;
@@ -411,7 +410,7 @@ namespace TordaZa.View.WinView
                         this.lab_PasswordConfirmTip.Visibility = Visibility.Visible;
                         this.lab_PasswordConfirmTip.Text = this.FindResource("Msg_PasswordNotMatch").ToString();
                     }
-                    else if (oldPassword != oldPassword.Trim())
+                    else if (password != password.Trim())
                     {
                         canUpdate = false;
                         this.lab_PasswordTip.Visibility = Visibility.Visible;

@@ -127,7 +127,7 @@ namespace TordaZa.View.WinView
                                         fileStream.Write(daBytes, 0, intDaLen);
                                         curProgress += intDaLen;
 
-                                        _updateProgress.UpdateProgress = (totalProgress == 0.0 ? 0 : Math.Round((double)(curProgress * 99 / (totalProgress * 100)), 2)) * 100;
+                                        _updateProgress.UpdateProgress = (totalProgress == 0.0 ? 0 : Math.Round(curProgress * 99 / (totalProgress * 100), 2)) * 100;
 
                                         this.Dispatcher.Invoke(() =>
                                         {

@@ -92,15 +92,15 @@ namespace TordaZa.View.WinView
 
             // Only access value 1 means read-only, and every other value, including unknown ones,
             // shows read-write.
-            if (1 == fileInfoResult.file_attribute.access)
+            if ((int)AccessEnum.ReadOnly == fileInfoResult.file_attribute.access)
             {
-                string accessStrStr = this.FindResource("Msg_ReadOnly").ToString();
-                lab_FilePermission.Content = accessStrStr;
+                string accessText = this.FindResource("Msg_ReadOnly").ToString();
+                lab_FilePermission.Content = accessText;
             }
             else
             {
-                string accessStrStr = this.FindResource("Msg_ReadWrite").ToString();
-                lab_FilePermission.Content = accessStrStr;
+                string accessText = this.FindResource("Msg_ReadWrite").ToString();
+                lab_FilePermission.Content = accessText;
             }
 
             // Expiry depends on the fileType argument, while the heading and size rows above
@@ -137,7 +137,7 @@ namespace TordaZa.View.WinView
                     path_name = _pathView.ParentPathData.path_name,
                     object_name = _pathView.ObjectName,
                     object_num = _pathView.ObjectNum,
-                    operation_origin = 1==_favoriteNum ?"favorite":""
+                    operation_origin = 1==_favoriteNum ?FileScopeEnum.favorite.ToString():""
                 };
                 if (FileTypeEnum.dir.ToString() == _pathView.Type)
                 {

@@ -52,11 +52,11 @@ namespace TordaZa.View.WinView
                 }
 
                 ///初始化文件树首节点内容
-                FolderListContent tvi = new FolderListContent();
+                FolderListContent headerContent = new FolderListContent();
                 // The header gets a FolderListContent like every child node, so Confirm and
                 // Expanded can read object_num from any node without a special case.
-                tvi.object_num = "0";
-                this.tvi_Header.DataContext = tvi;
+                headerContent.object_num = LocalSetting.RootObjectNum;
+                this.tvi_Header.DataContext = headerContent;
 
                 //请求文件列表
                 FileFolderListResultModel listReturn = APIFunc.GetFolderList(_target, LocalSetting.RootObjectNum, _target, FolderListAccessTypeEnum.All);
@@ -132,8 +132,6 @@ namespace TordaZa.View.WinView
             // Only these two server codes go through RecycleRestoreCheck, whose result decides
             // whether the window closes as a success. Any other failure closes the window and
             // toasts the server message.
-            int overwriteCode = 42204;
-            int repeatCode = 42210;
             try
             {
                 TreeViewItem selectNode = this.tree_FolderList.SelectedItem as TreeViewItem;
@@ -153,7 +151,7 @@ namespace TordaZa.View.WinView
                         }
                         else
                         {
-                            if (overwriteCode == ras.access_status.code || repeatCode == ras.access_status.code)
+                            if ((int)WebAPIHelper.ResultCodeEnum.errorconflict == ras.access_status.code || (int)WebAPIHelper.ResultCodeEnum.errornotfind == ras.access_status.code)
                             {
                                 if (APIFunc.RecycleRestoreCheck(ras, _fileListContent, _target, folderContent.object_num))
                                 {
@@ -248,7 +246,7 @@ namespace TordaZa.View.WinView
                     if (curSelectTVI.Tag != null)
                     {
                         //没有删除权限时，无法选中
-                        if (curSelectTVI.Tag.ToString() == (1).ToString())
+                        if (curSelectTVI.Tag.ToString() == ((int)AccessEnum.ReadOnly).ToString())
                         {
                             // The tag is compared in string form, so an access value of 1 disables
                             // Confirm whether it is stored as a number or as text.

@@ -94,7 +94,7 @@ namespace TordaZa.View.WinView
                             // This checks the file the window was opened for, not the row, so
                             // every version gets the same flag. Otherwise the flag stays as the
                             // server sent it.
-                            if ("1".Equals(this._fileListContent.lock_status) || this._fileListContent.access == 1)
+                            if (((int)LockStatusEnum.Lock).ToString().Equals(this._fileListContent.lock_status) || this._fileListContent.access == (int)AccessEnum.ReadOnly)
                             {
                                 item.canRevert = "1";
                             }
@@ -307,7 +307,7 @@ namespace TordaZa.View.WinView
                     FilesGetRequest = filesGetRequest,
                     ObjectNum = fileListContent.object_num,
                     Version = versionContent.version.ToString() ?? "",
-                    DownloadType = 0,
+                    DownloadType = (int)DownloadTypeEnum.Download,
                     FileDownloadPath = string.IsNullOrWhiteSpace(fileDownloadPath) ? Path.Combine(LocalSetting.LocalFileCache, LocalSetting.LocalFileCacheDir) : fileDownloadPath,
                     FileName = fileNameShow,
                     FileName_Show = fileNameShow,

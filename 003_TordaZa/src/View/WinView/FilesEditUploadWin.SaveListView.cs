@@ -56,7 +56,7 @@ namespace TordaZa.View.WinView
                         if (null != _saveItemList && _saveItemList.Count > 0)
                         {
                             //有選中的待保存項
-                            if (_saveItemList.Where(x => (5 == x.SaveTag || 1 == x.SaveTag) && x.DeleteSelection).Count() > 0)
+                            if (_saveItemList.Where(x => ((int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag) && x.DeleteSelection).Count() > 0)
                             {
                                 // At least one row must be ticked and in SaveTag 5 or 1.
                                 _saveAllEnable = true;
@@ -101,7 +101,7 @@ namespace TordaZa.View.WinView
                         if (null != _saveItemList && _saveItemList.Count > 0)
                         {
                             //有可選的項
-                            if (_saveItemList.Where(x => 5 == x.SaveTag || 1 == x.SaveTag).Count() > 0)
+                            if (_saveItemList.Where(x => (int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag).Count() > 0)
                             {
                                 _selectAllEnable = true;
                             }

@@ -52,7 +52,7 @@ namespace TordaZa.View.WinView
                 if (null != LocalSetting.CacheFileListDic && LocalSetting.CacheFileListDic.Count > 0)
                 {
                     //排序
-                    System.Collections.Generic.List<CacheFileInfoModel> cacheInfoModels = LocalSetting.CacheFileListDic.Values.Where(x => 0 != x.SaveTag).OrderByDescending(x => x.SaveTime).ToList();
+                    System.Collections.Generic.List<CacheFileInfoModel> cacheInfoModels = LocalSetting.CacheFileListDic.Values.Where(x => (int)SaveEnum.None != x.SaveTag).OrderByDescending(x => x.SaveTime).ToList();
                     foreach (CacheFileInfoModel item in cacheInfoModels)
                     {
                         _saveListView.SaveItemList.Add(item);
@@ -147,11 +147,11 @@ namespace TordaZa.View.WinView
                     {
                         // Rows already in SaveTag 2 or 3 are treated as saving elsewhere in this
                         // window, so a new save is not started for them.
-                        if (2 != model.SaveTag && 3 != model.SaveTag)
+                        if ((int)SaveEnum.Waiting != model.SaveTag && (int)SaveEnum.Saving != model.SaveTag)
                         {
                             // The row is marked 2 before EditSaving runs, so the window sees it as
                             // saving even if EditSaving fails.
-                            model.SaveTag = 2;
+                            model.SaveTag = (int)SaveEnum.Waiting;
                             model.EditSaving(System.IO.Path.Combine(model.Downloaded_Path, model.FileName));
                             model.DeleteSelection = false;
                             // Items.Refresh redraws the rows so they show the changed SaveTag and
@@ -185,7 +185,7 @@ namespace TordaZa.View.WinView
                     {
                         // There is no SaveTag check here; the row moves to 6 whatever state it was
                         // in.
-                        model.SaveTag = 6;
+                        model.SaveTag = (int)SaveEnum.Cancelled;
                         model.DeleteSelection = false;
                         dg_EditUpload.Items.Refresh();
                     }
@@ -214,9 +214,9 @@ namespace TordaZa.View.WinView
                     if (null != model)
                     {
                         //(5)状态，才能重新保存
-                        if (5 == model.SaveTag)
+                        if ((int)SaveEnum.Failed == model.SaveTag)
                         {
-                            model.SaveTag = 2;
+                            model.SaveTag = (int)SaveEnum.Waiting;
                             model.EditSaving(System.IO.Path.Combine(model.Downloaded_Path, model.FileName));
                             model.DeleteSelection = false;
                             dg_EditUpload.Items.Refresh();
@@ -247,9 +247,9 @@ namespace TordaZa.View.WinView
                     if (null != model)
                     {
                         //(5)状态，才能取消
-                        if (5 == model.SaveTag)
+                        if ((int)SaveEnum.Failed == model.SaveTag)
                         {
-                            model.SaveTag = 6;
+                            model.SaveTag = (int)SaveEnum.Cancelled;
                             model.DeleteSelection = false;
                             dg_EditUpload.Items.Refresh();
                         }
@@ -277,7 +277,7 @@ namespace TordaZa.View.WinView
                     // Only ticked rows in state 5 or 1 are taken. ToList fixes the set before
                     // their SaveTag changes, so the loop works on the rows that were selected at
                     // click time.
-                    System.Collections.Generic.List<CacheFileInfoModel> models = _saveListView.SaveItemList.Where(x => (5 == x.SaveTag || 1 == x.SaveTag) && x.DeleteSelection).ToList();
+                    System.Collections.Generic.List<CacheFileInfoModel> models = _saveListView.SaveItemList.Where(x => ((int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag) && x.DeleteSelection).ToList();
                     if (null != models && models.Count > 0)
                     {
                         foreach (CacheFileInfoModel model in models)
@@ -287,7 +287,7 @@ namespace TordaZa.View.WinView
                                 // SaveTag and the tick are changed before EditSaving. If
                                 // EditSaving throws for one row, the rows after it are not
                                 // processed, but the rows before it keep their new state.
-                                model.SaveTag = 2;
+                                model.SaveTag = (int)SaveEnum.Waiting;
                                 model.DeleteSelection = false;
                                 model.EditSaving(System.IO.Path.Combine(model.Downloaded_Path, model.FileName));
                             }
@@ -322,14 +322,14 @@ namespace TordaZa.View.WinView
                 {
                     // The row set here is the same as for Save all. These rows move to 6 and are
                     // not uploaded.
-                    System.Collections.Generic.List<CacheFileInfoModel> models = _saveListView.SaveItemList.Where(x => (5 == x.SaveTag || 1 == x.SaveTag) && x.DeleteSelection).ToList();
+                    System.Collections.Generic.List<CacheFileInfoModel> models = _saveListView.SaveItemList.Where(x => ((int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag) && x.DeleteSelection).ToList();
                     if (null != models && models.Count > 0)
                     {
                         foreach (CacheFileInfoModel model in models)
                         {
                             if (null != model)
                             {
-                                model.SaveTag = 6;
+                                model.SaveTag = (int)SaveEnum.Cancelled;
                                 model.DeleteSelection = false;
                             }
                         }
@@ -359,7 +359,7 @@ namespace TordaZa.View.WinView
                 // Row containers get a new DataContext when they are created or regenerated, for
                 // example after Items.Refresh. This recomputes the header checkbox from the rows
                 // currently in 5 or 1.
-                if (_saveListView.SaveItemList.Where(x => 5 == x.SaveTag || 1 == x.SaveTag).Count() <= 0)
+                if (_saveListView.SaveItemList.Where(x => (int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag).Count() <= 0)
                 {
                     //没有待保存的項
                     ckb_AllSelect.IsChecked = false;
@@ -406,7 +406,7 @@ namespace TordaZa.View.WinView
                 // ticked, it is shown unchecked, because a partial selection is not shown as
                 // indeterminate.
                 int totalSelected = _saveListView.SaveItemList.Where(x => x.DeleteSelection).Count();
-                int totalCanSelect = _saveListView.SaveItemList.Where(x => 5 == x.SaveTag || 1 == x.SaveTag).Count();
+                int totalCanSelect = _saveListView.SaveItemList.Where(x => (int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag).Count();
                 //控制全选按钮的状态
                 if (totalSelected > 0)
                 {
@@ -467,7 +467,7 @@ namespace TordaZa.View.WinView
                         {
                             if (null != item)
                             {
-                                if (5 == item.SaveTag || 1 == item.SaveTag)
+                                if ((int)SaveEnum.Failed == item.SaveTag || (int)SaveEnum.PreWaiting == item.SaveTag)
                                 {
                                     item.DeleteSelection = true;
                                 }
@@ -517,7 +517,7 @@ namespace TordaZa.View.WinView
                 if (!LocalSetting.IsLogOut)  //注销不阻止关闭
                 {
                     // Closing is refused while any row is in SaveTag 2 or 3.
-                    if (_saveListView.SaveItemList.Where(x => 2 == x.SaveTag || 3 == x.SaveTag).Count() > 0)   //有上传保存中的不允许关闭
+                    if (_saveListView.SaveItemList.Where(x => (int)SaveEnum.Waiting == x.SaveTag || (int)SaveEnum.Saving == x.SaveTag).Count() > 0)   //有上传保存中的不允许关闭
                     {
                         string saveTips = LocalSetting.GetLanguageResources("EditSave_CancelSavingMsg");
                         LocalSetting.MessageBoxCustomShow(this, saveTips, "", MessageBoxButtonEnum.OK, "", "");
@@ -527,7 +527,7 @@ namespace TordaZa.View.WinView
                     {
                         // Rows still waiting (5 or 1) are cancelled only if the user confirms.
                         // Otherwise closing is aborted.
-                        var models = _saveListView.SaveItemList.Where(x => 5 == x.SaveTag || 1 == x.SaveTag).ToList();
+                        var models = _saveListView.SaveItemList.Where(x => (int)SaveEnum.Failed == x.SaveTag || (int)SaveEnum.PreWaiting == x.SaveTag).ToList();
                         if (null != models && models.Count > 0)   //有需要取消的項，才提示
                         {
                             string saveTips = LocalSetting.GetLanguageResources("EditSave_CancelAllMsg");
@@ -538,7 +538,7 @@ namespace TordaZa.View.WinView
                                 {
                                     if (null != model)
                                     {
-                                        model.SaveTag = 6;
+                                        model.SaveTag = (int)SaveEnum.Cancelled;
                                         model.DeleteSelection = false;
                                     }
                                 }

@@ -33,10 +33,10 @@ namespace TordaZa.View.WinView
         public FilesOfflineUploadWin()
         {
             InitializeComponent();
-            Owner = (Window)LocalSetting.MainWind;
+            Owner = LocalSetting.MainWind;
         }
 
-        private void FilesEditUploadWin_Loaded(object sender, RoutedEventArgs e)
+        private void FilesOfflineUploadWin_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -84,11 +84,11 @@ namespace TordaZa.View.WinView
                             ((int)OfflineChangeStatusEnum.ServerChanged).ToString() == model.change_status ||
                             ((int)OfflineChangeStatusEnum.ServerDeleted).ToString() == model.change_status)
                         {
-                            model.SyncTag = 1;
+                            model.SyncTag = (int)SyncEnum.PreWaiting;
                         }
                         else
                         {
-                            model.SyncTag = 0;
+                            model.SyncTag = (int)SyncEnum.None;
                         }
                         // Before any sync, the time column shows the local edit time converted to
                         // local time.
@@ -176,11 +176,11 @@ namespace TordaZa.View.WinView
                     var item = drow.DataContext as FilesOfflineChangedModel;
                     // Rows that are waiting (2) or running (3) are skipped, so repeated clicks
                     // never start a second sync for one row.
-                    if (item != null && 2 != item.SyncTag && 3 != item.SyncTag)
+                    if (item != null && (int)SyncEnum.Waiting != item.SyncTag && (int)SyncEnum.Syncing != item.SyncTag)
                     {
                         // SyncTag 2 is set before the sync starts, so Window_Closing already sees
                         // the row as busy.
-                        item.SyncTag = 2;
+                        item.SyncTag = (int)SyncEnum.Waiting;
                         item.SyncMsg = LocalSetting.GetLanguageResources("Offline_Sync_Waiting");
                         item.SyncTime = CommonUtils.GetNowString("yyyy-MM-dd HH:mm:ss");
                         //开始同步
@@ -217,9 +217,9 @@ namespace TordaZa.View.WinView
                     var item = drow.DataContext as FilesOfflineChangedModel;
                     // Uses the same busy-state guard as the update button: 2 is waiting, 3 is
                     // running.
-                    if (item != null && 2 != item.SyncTag && 3 != item.SyncTag)
+                    if (item != null && (int)SyncEnum.Waiting != item.SyncTag && (int)SyncEnum.Syncing != item.SyncTag)
                     {
-                        item.SyncTag = 2;
+                        item.SyncTag = (int)SyncEnum.Waiting;
                         item.SyncMsg = LocalSetting.GetLanguageResources("Offline_Sync_Waiting");
                         item.SyncTime = CommonUtils.GetNowString("yyyy-MM-dd HH:mm:ss");
                         //开始同步
@@ -424,7 +424,7 @@ namespace TordaZa.View.WinView
                         {
                             //本地不存在
                             filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_LocalNotExisted");
-                            filesOfflineChanged.SyncTag = 5;
+                            filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                             return;
                         }
 
@@ -439,14 +439,14 @@ namespace TordaZa.View.WinView
                                 resGetAttribute = LocalSetting.GetLanguageResources("Msg_Error");
                             }
                             filesOfflineChanged.SyncMsg = resGetAttribute;
-                            filesOfflineChanged.SyncTag = 5;
+                            filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                             return;
                         }
 
-                        if (1 == filesOfflineChanged.FileAttributeServer?.delete_flag)
+                        if ((int)WebAPIHelper.FileDeleteStatusEnum.Deleted == filesOfflineChanged.FileAttributeServer?.delete_flag)
                         {
                             filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_ServerDeleted");
-                            filesOfflineChanged.SyncTag = 5;
+                            filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                             return;
                         }
                         // A server updated_date that differs from the one stored at download means
@@ -461,7 +461,7 @@ namespace TordaZa.View.WinView
                                 // Declining puts the row back to SyncTag 1, which is the state
                                 // loaded rows get for already-synced statuses. It is not 2 or 3,
                                 // so the window can close again.
-                                filesOfflineChanged.SyncTag = 1;
+                                filesOfflineChanged.SyncTag = (int)SyncEnum.PreWaiting;
                                 return;
                             }
                         }
@@ -473,7 +473,7 @@ namespace TordaZa.View.WinView
                             filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_Uploading");
                             // SyncTag 3 is set before locking and uploading, so Window_Closing
                             // refuses to close while the lock is held.
-                            filesOfflineChanged.SyncTag = 3;
+                            filesOfflineChanged.SyncTag = (int)SyncEnum.Syncing;
                             bool isUplod = true;
                             // Only files in the common scope are locked around the upload.
                             if (FileScopeEnum.common.ToString().Equals(filesOfflineChanged.scope))
@@ -487,7 +487,7 @@ namespace TordaZa.View.WinView
                                         resGetAttribute = LocalSetting.GetLanguageResources("Msg_Error");
                                     }
                                     filesOfflineChanged.SyncMsg = resGetAttribute;
-                                    filesOfflineChanged.SyncTag = 5;
+                                    filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                                     return;
                                 }
                             }
@@ -498,7 +498,7 @@ namespace TordaZa.View.WinView
                                 if (!"true".Equals(resGetAttribute))
                                 {
                                     filesOfflineChanged.SyncMsg = resGetAttribute;
-                                    filesOfflineChanged.SyncTag = 5;
+                                    filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                                 }
                                 else
                                 {
@@ -521,7 +521,7 @@ namespace TordaZa.View.WinView
                                             resGetAttribute = LocalSetting.GetLanguageResources("Msg_Error");
                                         }
                                         filesOfflineChanged.SyncMsg = resGetAttribute;
-                                        filesOfflineChanged.SyncTag = 5;
+                                        filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                                         return;
                                     }
 
@@ -544,7 +544,7 @@ namespace TordaZa.View.WinView
                                     SQLiteUtil.UpdateTbOfflineFile(filesOfflineChanged);
 
                                     filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_Uploaded");
-                                    filesOfflineChanged.SyncTag = 4;
+                                    filesOfflineChanged.SyncTag = (int)SyncEnum.Synced;
                                 }
 
                                 // Releases the lock whether UploadVersion succeeded or failed.
@@ -594,14 +594,13 @@ namespace TordaZa.View.WinView
                     object_name = objectName,
                     operation_origin = FileScopeEnum.share.ToString() == (filesOfflineChanged.scope) ? filesOfflineChanged.scope : ""
                 };
-                FileInfoRequestModel fileInfoRequestData = fileInfoRequest;
                 //如果不是当前版本
                 if (!"-1".Equals(version))
                 {
-                    fileInfoRequestData.version = version;
+                    fileInfoRequest.version = version;
                 }
                 //获取服务端文件信息(不做缓存处理)
-                var fileInfoResult = APIFunc.GetFileInfo(fileInfoRequestData, true);
+                var fileInfoResult = APIFunc.GetFileInfo(fileInfoRequest, true);
                 if (fileInfoResult != null)
                 {
                     if (fileInfoResult.access_status.success)
@@ -913,15 +912,14 @@ namespace TordaZa.View.WinView
                         }
                     }
                 };
-                FilesGetRequestModel filesGetRequestData = filesGetRequest;
                 if (FileScopeEnum.share.ToString() == filesOfflineChanged.scope)
                 {
-                    filesGetRequestData.operation_origin = FileScopeEnum.share.ToString();
+                    filesGetRequest.operation_origin = FileScopeEnum.share.ToString();
                 }
 
                 var downloadItem = new DownloadItemModel
                 {
-                    FilesGetRequest = filesGetRequestData,
+                    FilesGetRequest = filesGetRequest,
                     OfflineFileInfo = filesOfflineChanged,
                     ObjectNum = filesOfflineChanged.object_num,
                     Version = ((int)CacheFileVersionEnum.current).ToString(),
@@ -946,7 +944,7 @@ namespace TordaZa.View.WinView
                     downloadItem.IsDownloading = true;
                     downloadItem.DownloadTag = DownloadEnum.Downloading;
                     filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_Updating");
-                    filesOfflineChanged.SyncTag = 3;
+                    filesOfflineChanged.SyncTag = (int)SyncEnum.Syncing;
                     downloadItem.StartDownload();
 
                     // The outcome is read as soon as StartDownload returns. The row is marked done
@@ -954,12 +952,12 @@ namespace TordaZa.View.WinView
                     if (downloadItem.DownloadTag == DownloadEnum.Downloaded)
                     {
                         filesOfflineChanged.SyncMsg = LocalSetting.GetLanguageResources("Offline_Updated");
-                        filesOfflineChanged.SyncTag = 4;
+                        filesOfflineChanged.SyncTag = (int)SyncEnum.Synced;
                     }
                     else
                     {
                         filesOfflineChanged.SyncMsg = string.IsNullOrEmpty(downloadItem.DownloadMsg) ? LocalSetting.GetLanguageResources("Msg_Error") : downloadItem.DownloadMsg;
-                        filesOfflineChanged.SyncTag = 5;
+                        filesOfflineChanged.SyncTag = (int)SyncEnum.Failed;
                     }
                 });
             }
@@ -979,7 +977,7 @@ namespace TordaZa.View.WinView
             try
             {
                 // Closing is refused while any row is waiting (2) or running (3).
-                if (_syncItemList.Where(x => 2 == x.SyncTag || 3 == x.SyncTag).Count() > 0)
+                if (_syncItemList.Where(x => (int)SyncEnum.Waiting == x.SyncTag || (int)SyncEnum.Syncing == x.SyncTag).Count() > 0)
                 {
                     string msg = LocalSetting.GetLanguageResources("Offline_CancelSyncMsg");
                     LocalSetting.MessageBoxCustomShow(this, msg, "", MessageBoxButtonEnum.OK, "", "");

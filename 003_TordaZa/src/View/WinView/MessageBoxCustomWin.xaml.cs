@@ -70,14 +70,14 @@ namespace TordaZa.View.WinView
         private void Btn_No_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = false;
-            this.ResultType = 2;
+            this.ResultType = (int)MessageBoxResultType.Cancel;
             this.Close();
         }
 
         private void Btn_Yes_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = true;
-            this.ResultType = 1;
+            this.ResultType = (int)MessageBoxResultType.OK;
             this.Close();
         }
     }

@@ -72,8 +72,8 @@ namespace TordaZa.View.WinView
                                 int currentSearchObjectNum = int.Parse(dt.Rows[i]["key_file"].ToString());
                                 // The hidden dummy child exists only so WPF shows an expander
                                 // arrow; the real subfolders load when the node is expanded.
-                                var folderCount = SQLiteUtil.GetOfflineFolder(-1, LocalSetting.OfflineKeyUser, currentSearchObjectNum, "", "", TordaZa.ViewModel.FileTypeEnum.dir.ToString());
-                                if (folderCount != null && folderCount.Rows.Count > 0)
+                                var childFolders = SQLiteUtil.GetOfflineFolder(-1, LocalSetting.OfflineKeyUser, currentSearchObjectNum, "", "", TordaZa.ViewModel.FileTypeEnum.dir.ToString());
+                                if (childFolders != null && childFolders.Rows.Count > 0)
                                 {
                                     var dirTvi = new TreeViewItem();
                                     dirTvi.Visibility = Visibility.Hidden;

@@ -79,7 +79,7 @@ namespace TordaZa.View.WinView
         //[アクション]btn_Close_Click
         private void Btn_Close_Click(object sender, RoutedEventArgs e)
         {
-            if ("Login".Equals(_winOpenType))
+            if (LoginEnum.Login.ToString().Equals(_winOpenType))
             {
                 var result = APIFunc.TermsStateUpdate();
                 if(result != null && result.access_status.success)
