@@ -181,7 +181,7 @@ namespace TordaZa.ViewModel
                     EditTimeStamp = DateTime.Now.Ticks.ToString();
                     // Only Access 2 adds the file to the save list. For other values the change is
                     // recorded but nothing is queued.
-                    if (2 == Access)
+                    if ((int)AccessEnum.ReadWrite == Access)
                     {
                         UploadNotify(e.FullPath);
                     }
@@ -212,7 +212,7 @@ namespace TordaZa.ViewModel
                     LastWrite_Size = fileInfo.Length;
                     FileChanged = true;
                     EditTimeStamp = DateTime.Now.Ticks.ToString();
-                    if (2 == Access)
+                    if ((int)AccessEnum.ReadWrite == Access)
                     {
                         UploadNotify(e.FullPath);
                     }
@@ -234,11 +234,11 @@ namespace TordaZa.ViewModel
             try
             {
                 LocalSetting.IsShowSaveList = true;
-                if (2 == _saveTag || 3 == _saveTag)
+                if ((int)SaveEnum.Waiting == _saveTag || (int)SaveEnum.Saving == _saveTag)
                 {
                     return;
                 }
-                _saveTag = 1;
+                _saveTag = (int)SaveEnum.PreWaiting;
                 _saveTime = CommonUtils.GetNowString("yyyy-MM-dd HH:mm:ss");
                 RefressSaveListView();
                 OpenSaveListView();
@@ -389,7 +389,7 @@ namespace TordaZa.ViewModel
                                try
                                {
                                    int result = QuestSaveOther(backupName);
-                                   if (result == 1)
+                                   if (result == (int)MessageBoxResultType.OK)
                                    {
                                        if (!CommonUtils.CopyFile(fullPath, saveFilePathName, true))
                                        {
@@ -400,13 +400,13 @@ namespace TordaZa.ViewModel
                                        }
 
                                        cacheTimeStamp = EditTimeStamp;
-                                       _saveTag = 3;
+                                       _saveTag = (int)SaveEnum.Saving;
                                        RefressSaveListView();
                                        UploadSaved = UploadSaving(ObjectName, saveFilePathName, backupName);
                                        tryAgain = false;
                                        break;
                                    }
-                                   if (result == 2)
+                                   if (result == (int)MessageBoxResultType.Cancel)
                                    {
                                        if (ObjectName != backupName)
                                        {
@@ -416,7 +416,7 @@ namespace TordaZa.ViewModel
                                                // With the edit deleted and watching stopped, later
                                                // writes to this path are not picked up.
                                                FileWatcher.EnableRaisingEvents = false;
-                                               _saveTag = 6;
+                                               _saveTag = (int)SaveEnum.Cancelled;
                                            }
                                            else
                                            {
@@ -434,12 +434,12 @@ namespace TordaZa.ViewModel
                                        }
                                        else
                                        {
-                                           _saveTag = 6;
+                                           _saveTag = (int)SaveEnum.Cancelled;
                                        }
                                    }
                                    else
                                    {
-                                       _saveTag = 6;
+                                       _saveTag = (int)SaveEnum.Cancelled;
                                    }
                                }
                                catch
@@ -452,7 +452,7 @@ namespace TordaZa.ViewModel
                        else if (CommonUtils.CopyFile(fullPath, saveFilePathName, true))
                        {
                            cacheTimeStamp = EditTimeStamp;
-                           _saveTag = 3;
+                           _saveTag = (int)SaveEnum.Saving;
                            RefressSaveListView();
 
                            var IsCanUpload = true;
@@ -501,13 +501,13 @@ namespace TordaZa.ViewModel
                        // Success gives 4 and failure gives 5, but a 6 set above is kept.
                        if (UploadSaved)
                        {
-                           _saveTag = 4;
+                           _saveTag = (int)SaveEnum.Saved;
                        }
                        else
                        {
-                           if (SaveTag != 6)
+                           if (SaveTag != (int)SaveEnum.Cancelled)
                            {
-                               _saveTag = 5;
+                               _saveTag = (int)SaveEnum.Failed;
                            }
                        }
 
@@ -530,7 +530,7 @@ namespace TordaZa.ViewModel
             {
                 // The file is queued again when an edit came in during the save or when nothing
                 // was copied, because the kept stamp then differs. SaveTag 6 never re-queues.
-                if (SaveTag != 6 && !cacheTimeStamp.Equals(EditTimeStamp))
+                if (SaveTag != (int)SaveEnum.Cancelled && !cacheTimeStamp.Equals(EditTimeStamp))
                 {
                     UploadNotify(fullPath);
                 }
@@ -560,7 +560,7 @@ namespace TordaZa.ViewModel
                         try
                         {
                             int result = QuestSaveOther(backupName);
-                            if (result == 1)
+                            if (result == (int)MessageBoxResultType.OK)
                             {
                                 String extensionName = Path.GetExtension(ObjectName);
                                 String saveFilePathName = Path.Combine(filevisionDir, ObjectNum + extensionName);
@@ -568,7 +568,7 @@ namespace TordaZa.ViewModel
                                 if (CommonUtils.CopyFile(fullPath, saveFilePathName, true))
                                 {
                                     cacheTimeStamp = EditTimeStamp;
-                                    _saveTag = 3;
+                                    _saveTag = (int)SaveEnum.Saving;
                                     OpenSaveListView();
                                     UploadSaved = UploadSaving(ObjectName, saveFilePathName, backupName);
                                     if (UploadSaved)
@@ -582,7 +582,7 @@ namespace TordaZa.ViewModel
                                 }
 
                             }
-                            else if (result == 2)
+                            else if (result == (int)MessageBoxResultType.Cancel)
                             {
                                 if (ObjectName != backupName)
                                 {
@@ -590,7 +590,7 @@ namespace TordaZa.ViewModel
                                     {
                                         FileChanged = false;
                                         FileWatcher.EnableRaisingEvents = false;
-                                        _saveTag = 6;
+                                        _saveTag = (int)SaveEnum.Cancelled;
                                     }
                                     else
                                     {
@@ -605,12 +605,12 @@ namespace TordaZa.ViewModel
                                 }
                                 else
                                 {
-                                    _saveTag = 6;
+                                    _saveTag = (int)SaveEnum.Cancelled;
                                 }
                             }
                             else
                             {
-                                _saveTag = 6;
+                                _saveTag = (int)SaveEnum.Cancelled;
                             }
                         }
                         catch
@@ -637,13 +637,13 @@ namespace TordaZa.ViewModel
 
                 if (UploadSaved)
                 {
-                    _saveTag = 4;
+                    _saveTag = (int)SaveEnum.Saved;
                 }
                 else
                 {
-                    if (SaveTag != 6)
+                    if (SaveTag != (int)SaveEnum.Cancelled)
                     {
-                        _saveTag = 5;
+                        _saveTag = (int)SaveEnum.Failed;
                     }
                 }
 
@@ -673,12 +673,12 @@ namespace TordaZa.ViewModel
                 if (filelistResult != null && filelistResult.access_status != null && filelistResult.access_status.success && filelistResult.filelist.content != null
                     && filelistResult.filelist.content.Count > 0)
                 {
-                    var ffList = filelistResult.filelist.content.Where(x => x.object_num == ObjectNum).ToList();
-                    if (ffList != null && ffList.Count > 0)
+                    var serverMatches = filelistResult.filelist.content.Where(x => x.object_num == ObjectNum).ToList();
+                    if (serverMatches != null && serverMatches.Count > 0)
                     {
                         // update_time is compared as exact text against the value stored at
                         // download or after the last successful upload.
-                        if (Downloaded_UpdateTime != ffList[0].update_time)
+                        if (Downloaded_UpdateTime != serverMatches[0].update_time)
                         {
                             var fileNamePrefix = Path.GetFileNameWithoutExtension(fileName);
                             var extendExtension = Path.GetExtension(fileName);
@@ -690,8 +690,8 @@ namespace TordaZa.ViewModel
                                 // "plan.docx" with "plan(1).docx" already present, this gives
                                 // "plan(2).docx".
                                 var fileNameTemp = fileNamePrefix + string.Format("({0})", i + 1) + extendExtension;
-                                var xxList = filelistResult.filelist.content.Where(x => x.name == fileNameTemp).ToList();
-                                if (xxList == null || xxList.Count == 0)
+                                var sameNameList = filelistResult.filelist.content.Where(x => x.name == fileNameTemp).ToList();
+                                if (sameNameList == null || sameNameList.Count == 0)
                                 {
                                     backupName = fileNameTemp;
                                     return true;
@@ -756,13 +756,13 @@ namespace TordaZa.ViewModel
                         parentWind = LocalSetting.MainWind;
                     }
 
-                    var deleteResultMessageBox = new MessageBoxCustomWin(parentWind, message, "",
+                    var saveAsMessageBox = new MessageBoxCustomWin(parentWind, message, "",
                         MessageBoxButtonEnum.None, buttonLeftString, buttonRightString)
                     {
                         ShowInTaskbar = true
                     };
-                    deleteResultMessageBox.ShowDialog();
-                    saveAsOther = deleteResultMessageBox.ResultType;
+                    saveAsMessageBox.ShowDialog();
+                    saveAsOther = saveAsMessageBox.ResultType;
                 }));
             }
             catch (Exception ex)
@@ -1117,7 +1117,7 @@ namespace TordaZa.ViewModel
                                         var code = jsonResult.result.access_status.code.ToString();
                                         // Only code "20000" counts as success. The server
                                         // timestamps are refreshed right after.
-                                        if (code == "20000")
+                                        if (code == ((int)WebAPIHelper.ResultCodeEnum.success).ToString())
                                         {
                                             GetFileInfo();
                                             return true;

@@ -332,7 +332,7 @@ namespace TordaZa.ViewModel
                 // Extensions are compared without a leading dot. Only a preview of these four
                 // types goes through FileOpen, which takes the name from the first file_list
                 // entry.
-                if (DownloadType == 1 && ("mp4".Equals(lowerExtension) || "avi".Equals(lowerExtension) || "wmv".Equals(lowerExtension) || "mov".Equals(lowerExtension)))//文件视频预览判断
+                if (DownloadType == (int)DownloadTypeEnum.Open && ("mp4".Equals(lowerExtension) || "avi".Equals(lowerExtension) || "wmv".Equals(lowerExtension) || "mov".Equals(lowerExtension)))//文件视频预览判断
                 {
                     var fileOpenResult = APIFunc.FileOpen(FilesGetRequest);
                     if (fileOpenResult != null && fileOpenResult.access_status != null)
@@ -403,7 +403,7 @@ namespace TordaZa.ViewModel
                 SpeedTimer.Elapsed += new ElapsedEventHandler(SpeedTimer_Tick);
                 SpeedTimer.AutoReset = true;//每到指定时间Elapsed事件是触发一次（false），还是一直触发（true）
 
-                if (_isDownloading && DownloadType == 2)
+                if (_isDownloading && DownloadType == (int)DownloadTypeEnum.Offline)
                 {
                     // Must come before the locked-file check, because GetFileInfo can replace
                     // _fileName with the server's current name.
@@ -440,7 +440,7 @@ namespace TordaZa.ViewModel
                     }
                     realFileName += Path.GetExtension(_fileName);
 
-                    if (DownloadType == 1)//文件视频预览
+                    if (DownloadType == (int)DownloadTypeEnum.Open)//文件视频预览
                     {
                         var lowerExtension = _extension.ToLower();
                         if ("mp4".Equals(lowerExtension) || "avi".Equals(lowerExtension) || "wmv".Equals( lowerExtension) || "mov".Equals(lowerExtension))
@@ -455,7 +455,7 @@ namespace TordaZa.ViewModel
                         CommonUtils.DeleteFile(realFileDownloadPath);
                         CommonUtils.CreateDirectory(_fileDownloadPath);
                     }
-                    else if (DownloadType == 2)//本地盘
+                    else if (DownloadType == (int)DownloadTypeEnum.Offline)//本地盘
                     {
                         realFileDownloadPath = Path.Combine(_fileDownloadPath, _fileName + ".tmp");
                         CommonUtils.DeleteFile(realFileDownloadPath);
@@ -536,8 +536,7 @@ namespace TordaZa.ViewModel
                                 //使用固定大小的缓冲区进行循环读取
 
                                 int contentLength;
-                                int intReadBytes = _intReadBytes;
-                                byte[] buffer = new byte[intReadBytes];
+                                byte[] buffer = new byte[_intReadBytes];
                                 using (FileStream fileStream = new FileStream(realFileDownloadPath, FileMode.Append,
                                     FileAccess.Write, FileShare.ReadWrite, 65536, FileOptions.Asynchronous | FileOptions.SequentialScan))
                                 {
@@ -545,7 +544,7 @@ namespace TordaZa.ViewModel
                                     {
                                         // Any read or write error just ends the loop. Completeness
                                         // is judged by the byte count afterwards.
-                                        while (_isDownloading && (contentLength = stream.Read(buffer, 0, intReadBytes)) > 0)
+                                        while (_isDownloading && (contentLength = stream.Read(buffer, 0, _intReadBytes)) > 0)
                                         {
                                             fileStream.Write(buffer, 0, contentLength);
                                             _downloadBytes += contentLength;
@@ -562,7 +561,7 @@ namespace TordaZa.ViewModel
                                 {
                                     NeedCallback = false;
                                     string fileDownloadPath = Path.Combine(_fileDownloadPath, _fileName);
-                                    if (DownloadType == 0)
+                                    if (DownloadType == (int)DownloadTypeEnum.Download)
                                     {
                                         string noFileNameExt = Path.GetFileNameWithoutExtension(_fileName);
                                         string fileNameExt = Path.GetExtension(_fileName);
@@ -575,7 +574,7 @@ namespace TordaZa.ViewModel
                                         _fileName = Path.GetFileName(fileDownloadPath);
                                         File.Move(realFileDownloadPath, fileDownloadPath);
                                     }
-                                    else if (DownloadType == 2)
+                                    else if (DownloadType == (int)DownloadTypeEnum.Offline)
                                     {
                                         if (!LocalSetting.MainWind._avoidWatcherPathList.Contains((OfflineFileInfo.local_path_name + _fileName).ToLower()))
                                         {
@@ -659,7 +658,7 @@ namespace TordaZa.ViewModel
                     {
                         // Both keys are removed. They differ only if _fileName changed after
                         // registration.
-                        if (DownloadType == 2)
+                        if (DownloadType == (int)DownloadTypeEnum.Offline)
                         {
                             if (LocalSetting.MainWind._avoidWatcherPathList.Contains((OfflineFileInfo.local_path_name + _fileName).ToLower()))
                             {
@@ -788,7 +787,7 @@ namespace TordaZa.ViewModel
         public void SaveOffline()
         {
             OfflineFileInfo.download_time = CommonUtils.GetNowString("yyyy-MM-dd HH:mm:ss");
-            OfflineFileInfo.change_status = "0";
+            OfflineFileInfo.change_status = ((int)OfflineChangeStatusEnum.None).ToString();
             if (OfflineFileInfo.key_file > 0)//不为0时就是 SQLite 中的 ID
             {
                 SQLiteUtil.UpdateTbOfflineFile(OfflineFileInfo);

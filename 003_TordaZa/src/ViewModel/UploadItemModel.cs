@@ -860,13 +860,12 @@ namespace TordaZa.ViewModel
                 // Values are copied to locals so that each lambda captures its own index and
                 // address, not the loop's.
                 int suIndex = nextIndex; //线程数组下标 
-                int sliceAllCountTemp = sliceAllCount; //总分片数
                 String signUrl = FilesAddContent.file_sign_url[i];
                 int perPartSize = FilesAddContent.per_part_size;
 
                 uploadTask.Add(taskFactory.StartNew(() =>
                 {
-                    return UploadFileSlice(signUrl, perPartSize, suIndex, sliceAllCountTemp);
+                    return UploadFileSlice(signUrl, perPartSize, suIndex, sliceAllCount);
                 }, _cts_su.Token));
 
                 // Advances the caller's index so the next batch continues the part numbering.
