@@ -84,11 +84,11 @@ namespace TordaZa.View.WinView
                             ((int)OfflineChangeStatusEnum.ServerChanged).ToString() == model.change_status ||
                             ((int)OfflineChangeStatusEnum.ServerDeleted).ToString() == model.change_status)
                         {
-                            model.SyncTag = (int)SyncEnum.PreWaiting;
+                            model.SyncTag = 1;
                         }
                         else
                         {
-                            model.SyncTag = (int)SyncEnum.None;
+                            model.SyncTag = 0;
                         }
                         // Before any sync, the time column shows the local edit time converted to
                         // local time.
@@ -461,7 +461,7 @@ namespace TordaZa.View.WinView
                                 // Declining puts the row back to SyncTag 1, which is the state
                                 // loaded rows get for already-synced statuses. It is not 2 or 3,
                                 // so the window can close again.
-                                filesOfflineChanged.SyncTag = (int)SyncEnum.PreWaiting;
+                                filesOfflineChanged.SyncTag = 1;
                                 return;
                             }
                         }
