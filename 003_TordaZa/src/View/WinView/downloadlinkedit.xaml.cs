@@ -173,6 +173,7 @@ namespace TordaZa.View.WinView
                     {
                         EmailBtn email = new EmailBtn();
                         email._emailCommand.Email = item;
+                        email.email.Text = item;
                         email._emailCommand.EmailCommand = new DelegateCommand<string>(DeleteEmail);
                         email.Margin = new Thickness(5);
                         wrap_SendMailAddressConfirm.Children.Add(email);
@@ -207,6 +208,7 @@ namespace TordaZa.View.WinView
                     {
                         EmailBtn email = new EmailBtn();
                         email._emailCommand.Email = item;
+                        email.email.Text = item;
                         email._emailCommand.EmailCommand = new DelegateCommand<string>(DeleteNotifyEmail);
                         email.Margin = new Thickness(5);
                         wrap_NotifyMailAddressConfirm.Children.Add(email);
