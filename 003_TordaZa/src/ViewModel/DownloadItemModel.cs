@@ -497,8 +497,8 @@ namespace TordaZa.ViewModel
                         HttpResponseMessage response = httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result;
                         if (response.IsSuccessStatusCode)
                         {
-                            // From here on, finally reports the transfer to the server. The flag
-                            // is cleared only once every byte has arrived.
+                            // From here on, finally reports the transfer to the server with the
+                            // total and received byte counts, whether or not every byte arrived.
                             NeedCallback = true;
                             // Content-Range carries the full length of a partial response. If the
                             // chosen header has no length, .Value throws and the item ends Failed
@@ -559,7 +559,6 @@ namespace TordaZa.ViewModel
                                 // then "report(2).pdf", and _fileName takes the chosen name.
                                 if (_downloadBytes >= _totalBytes)
                                 {
-                                    NeedCallback = false;
                                     string fileDownloadPath = Path.Combine(_fileDownloadPath, _fileName);
                                     if (DownloadType == (int)DownloadTypeEnum.Download)
                                     {
