@@ -416,7 +416,7 @@ namespace TordaZa.View.PageView
 
                         // When the status code is a member of PathNotExistEnum, the tree node
                         // registered under refreshKey is removed from the favorites tree.
-                        if (Enum.GetName(typeof(WebAPIHelper.PathNotExistEnum), filelistResult.access_status.code) != null)
+                        if (Enum.GetName(typeof(WebAPIHelper.PathNotExistEnum), (int)filelistResult.access_status.code.Value) != null)
                         {
                             this.Dispatcher.Invoke(() =>
                             {
