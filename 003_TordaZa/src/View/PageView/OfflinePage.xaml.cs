@@ -3854,12 +3854,12 @@ namespace TordaZa.View.PageView
             }
             finally
             {
-                _dragFileTemp = "";
                 FileDDWatcher.Instance.StopWatcher();
                 if (!string.IsNullOrEmpty(_dragFileTemp))
                 {
                     CommonUtils.DeleteFile(_dragFileTemp);
                 }
+                _dragFileTemp = "";
             }
         }
         /// <summary>
