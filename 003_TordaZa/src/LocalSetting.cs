@@ -1393,12 +1393,15 @@ namespace TordaZa
                 LocalSetting.IsWaitingDownload = true;
 
                 //修改 更新之前先取消下载
-                if (DownloadOrderedDict.Contains(objectNumKey))
+                lock (DownloadOrderedDict)
                 {
-                    ((DownloadItemModel)DownloadOrderedDict[objectNumKey]).IsDownloading = false;
-                    DownloadOrderedDict.Remove(objectNumKey);
+                    if (DownloadOrderedDict.Contains(objectNumKey))
+                    {
+                        ((DownloadItemModel)DownloadOrderedDict[objectNumKey]).IsDownloading = false;
+                        DownloadOrderedDict.Remove(objectNumKey);
+                    }
+                    DownloadOrderedDict.Add(objectNumKey, downloadItem);
                 }
-                DownloadOrderedDict.Add(objectNumKey, downloadItem);
                 LocalSetting.IsWaitingDownload = false;
                 LocalSetting.AutoResetEventDownload.Set();
 
@@ -1495,14 +1498,18 @@ namespace TordaZa
                     if (DownloadOrderedDict != null && DownloadOrderedDict.Count > 0)
                     {
                         IsWaitingDownload = false;
-                        DownloadItemModel downloadItem = DownloadOrderedDict[0] as DownloadItemModel;
-
-                        // Finished, cancelled or failed items at the head are dropped without a
-                        // download.
-                        if (DownloadEnum.Downloaded == downloadItem.DownloadTag || DownloadEnum.Cancelled == downloadItem.DownloadTag || DownloadEnum.Failed == downloadItem.DownloadTag)
+                        DownloadItemModel downloadItem;
+                        lock (DownloadOrderedDict)
                         {
-                            DownloadOrderedDict.RemoveAt(0);
-                            continue;
+                            downloadItem = DownloadOrderedDict[0] as DownloadItemModel;
+
+                            // Finished, cancelled or failed items at the head are dropped without a
+                            // download.
+                            if (DownloadEnum.Downloaded == downloadItem.DownloadTag || DownloadEnum.Cancelled == downloadItem.DownloadTag || DownloadEnum.Failed == downloadItem.DownloadTag)
+                            {
+                                DownloadOrderedDict.RemoveAt(0);
+                                continue;
+                            }
                         }
 
                         downloadItem.IsDownloading = true;
@@ -1539,7 +1546,10 @@ namespace TordaZa
                                 // this one and moving on.
                                 Thread.Sleep(1000);
                             }
-                            DownloadOrderedDict.Remove(objectNumKey);
+                            lock (DownloadOrderedDict)
+                            {
+                                DownloadOrderedDict.Remove(objectNumKey);
+                            }
                             //数值为0KB/0KB 不会刷新需强制刷新
                             Application.Current.Dispatcher.Invoke(() =>
                             {
