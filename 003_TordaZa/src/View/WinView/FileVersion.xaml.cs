@@ -322,12 +322,15 @@ namespace TordaZa.View.WinView
                 // The flag is raised only while the entry is swapped. It is lowered before the
                 // download event is signalled.
                 LocalSetting.IsWaitingDownload = true;
-                if (LocalSetting.DownloadOrderedDict.Contains(downloadItemKey))
+                lock (LocalSetting.DownloadOrderedDict)
                 {
-                    ((DownloadItemModel)LocalSetting.DownloadOrderedDict[downloadItemKey]).IsDownloading = false;
-                    LocalSetting.DownloadOrderedDict.Remove(downloadItemKey);
+                    if (LocalSetting.DownloadOrderedDict.Contains(downloadItemKey))
+                    {
+                        ((DownloadItemModel)LocalSetting.DownloadOrderedDict[downloadItemKey]).IsDownloading = false;
+                        LocalSetting.DownloadOrderedDict.Remove(downloadItemKey);
+                    }
+                    LocalSetting.DownloadOrderedDict.Add(downloadItemKey, downloadItem);
                 }
-                LocalSetting.DownloadOrderedDict.Add(downloadItemKey, downloadItem);
                 LocalSetting.IsWaitingDownload = false;
                 // Wakes the download sequence waiting on this event.
                 LocalSetting.AutoResetEventDownload.Set();
