@@ -2591,10 +2591,13 @@ namespace TordaZa
                         //透過KV 比對找到當前 key  刪除清單再尋找確認真的有在down load
                         string downloadKey = downloadItem.ObjectNum + "|" + downloadItem.FilesGetRequest.target 
                             + "|" + downloadItem.Version + "|" + downloadItem.FileDownloadPath;
-                        if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(downloadKey))
+                        lock (LocalSetting.DownloadOrderedDict)
                         {
-                            ((DownloadItemModel)LocalSetting.DownloadOrderedDict[downloadKey]).IsDownloading = false;
-                            LocalSetting.DownloadOrderedDict.Remove(downloadKey);
+                            if (LocalSetting.DownloadOrderedDict != null && LocalSetting.DownloadOrderedDict.Count > 0 && LocalSetting.DownloadOrderedDict.Contains(downloadKey))
+                            {
+                                ((DownloadItemModel)LocalSetting.DownloadOrderedDict[downloadKey]).IsDownloading = false;
+                                LocalSetting.DownloadOrderedDict.Remove(downloadKey);
+                            }
                         }
 
                         //刪除中途未完成檔案
